@@ -1,0 +1,32 @@
+using System;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Data.ObjectAttributes;
+using DRAVEVIO.PCM.Utility.Exceptions;
+using DRAVEVIO.PCM.Utility.Logging;
+using DRAVEVIO.PCM.PCMInterfaces;
+using PropertyDescriptorsTiger;
+using SCLImportLib;
+
+
+namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
+{
+	public class Helper
+	{
+		public static string GetInnerErrors(Exception exception)
+		{
+			string errorMsg="";
+			while(exception!=null)
+			{
+				if(errorMsg.Equals("") && (!exception.Message.Equals("")))
+					errorMsg=exception.Message+"\n";
+				else if(!exception.Message.Equals(""))
+					errorMsg=errorMsg+"\n"+exception.Message;
+				exception =exception.InnerException;
+			}
+			return errorMsg;
+		}
+	}
+	
+}
