@@ -74,6 +74,7 @@ namespace AutoReclosingHelp
             this.simulationInitButtonStates = simulationInitButtonStates;
             if (!inited) //без това всеки път, когато се зарежда страницата, тя е празна
             {
+                graphics = this.CreateGraphics(); // OnPaint replaces it with the paint event's graphics, which is gone afterwards.
                 int fontSize = 26;
                 string m4 = CBCloseString;
                 string m5 = shotString + 0;
@@ -252,6 +253,7 @@ namespace AutoReclosingHelp
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            if (!inited) return; // Mono paints before the first simulation.
             graphics = e.Graphics;
             graphics.FillRectangle(Brushes.White, this.ClientRectangle);
             createGraph(graphics);

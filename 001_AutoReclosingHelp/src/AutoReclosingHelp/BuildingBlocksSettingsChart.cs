@@ -121,9 +121,24 @@ namespace AutoReclosingHelp
                 Rows[i].HeaderCell.Style.ForeColor = RowHeadersDefaultCellStyle.ForeColor;
             }
 
+            CancelEdit(); // Mono begins editing the first cell on Rows.Add and would commit an empty value.
             shotNumbers = new int[7];
 
             setRowHeaderTooltips();
+            MinimumSize = GetPreferredSize(Size.Empty);
+        }
+
+        /**
+         * The size of the whole chart: Mono's DataGridView does not size itself with AutoSize.
+         */
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            int height = ColumnHeadersHeight;
+            foreach (DataGridViewRow row in Rows)
+            {
+                height += row.Height;
+            }
+            return new Size(ColumnWidthSum, height);
         }
 
         public int[] getShotNumbers()
