@@ -35,13 +35,10 @@ using DRAVEVIO.PCM.ObjectTypes;
 
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
-using DRAVEVIO.PCM.Data.CDSInterfaces;
 using DRAVEVIO.PCM.Tools.LCT;
-using DRAVEVIO.PCM.Tools.LCTInterfaces;
 
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
-using DRAVEVIO.PCM.LoggingUtilities;
 using DRAVEVIO.FI.FaultRecordTool;
 using DRAVEVIO.FI.Tiger.UpdateTool;
 using DRAVEVIO.PCM.Tools.ICMInterfaces;
@@ -92,7 +89,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         private const string DEFAULT_IED_NAME2 = "BAY1";
 
         #region Private members
-        private static System.Resources.ResourceManager resourceManager;
 
         private Tiger.PropertyDescriptorsTiger.TigerType tigType = Tiger.PropertyDescriptorsTiger.TigerType.VER_A1;
         private Tiger.PropertyDescriptorsTiger.TigerRevision revisionTig =  Tiger.PropertyDescriptorsTiger.TigerRevision.VERSION_20;
@@ -246,7 +242,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             {
 
                 PCMVerb collector = new PCMVerb("Populate CDS");
-                collector.Click += new PCMVerbEventHandler(debugger_Click);
+                collector.Click += new PCMVerbEventHandler(addHWModules_Click);
                 vc.Add(collector);
             }
 

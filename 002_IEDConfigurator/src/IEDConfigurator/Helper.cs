@@ -2,12 +2,9 @@ using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Data.ObjectAttributes;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces;
-using PropertyDescriptorsTiger;
-using SCLImportLib;
 
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger

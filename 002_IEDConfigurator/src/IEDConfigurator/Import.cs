@@ -9,11 +9,9 @@ using System.IO;
 using System.Resources;
 using System.Xml;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Data.ObjectAttributes;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.PCMInterfaces;
-using PropertyDescriptorsTiger;
 using SCLImportLib;
 
 
@@ -405,7 +403,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 			IPCMNavigatorStructureObject protocolItem=null;
 			string protocol="";
 
-			if(!nso.Kernel.Navigator.ActiveStructure.Equals(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType.AccessDevice))
+			if(!nso.Kernel.Navigator.ActiveStructure.StructureType.Equals(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType.AccessDevice))
 			{
 				IPCMNavigatorStructure[] nsos;
 				IPCMNavigatorStructure ns=null;

@@ -8,32 +8,20 @@ using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.PCMInterfaces;
 
 using DRAVEVIO.PCM.Tools.LCT;
-using DRAVEVIO.FI.LCT.Dispatcher;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.StructureObjects;
-using DRAVEVIO.PCM.PCMInterfaces.Undo;
 using PCM = DRAVEVIO.PCM.PCMInterfaces;
 using PARAM = DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ACTDispatcher;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using System.Windows.Forms;
-using DRAVEVIO.PCM.FI.Tools.RelayObject;
-using DRAVEVIO.PCM.FI.Tiger.ParameterTypeCreator;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ParameterServer;
-using DRAVEVIO.FI.LCT.Dispatcher.MenuGenerator;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LCTDispatcher;
 using System.IO;
 using System.Xml;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.ObjectTypes.Common;
-using DRAVEVIO.FI.SCLDispatcherTiger;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 
 using CDS = DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 
 using CMTDispatcher = DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using ICMDispatcherTiger = DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
-using TD = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.TransactionDispatcher;
 
 using DRAVEVIO.PCM.Tools.ICMInterfaces;
 
@@ -318,7 +306,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         {
                             foreach (XmlNode currNode in xmlNode.ParentNode.ChildNodes)
                             {
-                                if (currNode != xmlNode && string.Compare(currNode.LocalName, "Menu", StringComparison.InvariantCultureIgnoreCase) == 0)
+                                if (currNode != xmlNode && !duplicatesToRemove.Contains(currNode) && string.Compare(currNode.LocalName, "Menu", StringComparison.InvariantCultureIgnoreCase) == 0)
                                 {
                                     //same id attribute
                                     if (currNode.Attributes["id"].Value == xmlNode.Attributes["id"].Value
@@ -369,6 +357,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             foreach (XmlNode newParent in childrenToFoster.Keys)
             {
                 dubsParent = newParent;
+                if (duplicatesToRemove.Contains(dubsParent)) continue;
                 foreach (XmlNode row in childrenToFoster[dubsParent])
                 {
                     dub = row;
@@ -495,10 +484,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 }
                 if (parentNodesChildren.HasChildNodes && !duplicatesToRemove.Contains(parentNodesChildren))
                 {
-                    foreach (XmlNode currNode in parentNodesChildren.ChildNodes)
-                    {
-                        RecursiveMenuFixer(currNode);
-                    }
+                    RecursiveMenuFixer(parentNodesChildren);
                 }
             }
             foreach (XmlNode dupPareNT in duplicateParentToRemove.Keys)

@@ -10,34 +10,20 @@ using System.Resources.Tools;
 using System.Xml;
 using System.Xml.XPath;
 using DRAVEVIO.PCM.Utility;
-using DRAVEVIO.PCM.Utility.UIComponents;
 using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Implementations;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
-using DRAVEVIO.PCM.PCMInterfaces.Connectivity.ISCLInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.Settings;
-using DRAVEVIO.PCM.Data.DataStructure;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.ParameterSettingTool;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.ConfigurationUnits;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM.ConcreteConfigurationUnits;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.AutoAssignSettings;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.BackwardInformation;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ReferenceTool.REFC;
-using DRAVEVIO.PCM.Parameter;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using DRAVEVIO.PCM.ObjectTypes.FI.REFXMLHandler;
 using DRAVEVIO.FI.FaultRecordTool;
-using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.XMLHandling;
-using PST = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.PST;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI
 {
@@ -243,7 +229,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 
                 if (!File.Exists(Path.Combine(adResLanguageFile, "ad.resources")))
                 {
-                    new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + Tiger.ConPackUtilities.ConPackUtilities.GetLanguage(nso) + ". " +
+                    new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + Tiger.ConPackUtilities.ConPackUtilities.GetStandard(nso) + ". " +
                         resourceManager.GetString("defaulting"), Category.Warning, "", nso.Caption);
                     adResLanguageFile = Path.Combine(Directory.GetParent(adResLanguageFile).FullName, "IEC");
                 }
@@ -519,6 +505,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     else
                     {
                         new PCMToolMessage(resourceManager.GetString("invalidPath"), Category.ToolError);
+                        return null;
                     }
 
                     IParameterMenu menu;

@@ -12,7 +12,6 @@ using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.MemoryHandling;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
@@ -22,7 +21,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
 using DRAVEVIO.PCM.Tools.ACTInterfaces;
 using DRAVEVIO.PCM.Tools.ICMInterfaces;
-using DRAVEVIO.PCM.Tools.LCTInterfaces;
 using DRAVEVIO.PCM.Tools.LCT;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.Utility.Exceptions;
@@ -188,7 +186,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     if (Directory.Exists(languageResourcesDirectory) == false)
                     {
                         new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": "
-                            + ConPackUtilities.ConPackUtilities.GetLanguage(nso) + ". "
+                            + ConPackUtilities.ConPackUtilities.GetStandard(nso) + ". "
                             + resourceManager.GetString("defaulting"), Category.ErrorNormalUser, "",
                             nso.Caption);
                         languageResourcesDirectory = Path.Combine( 
@@ -309,12 +307,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 //Pick parameter
                                 if (xmlReader.Prefix.Equals("commonSA") && xmlReader.LocalName.Equals("Parameter") && xmlReader.NodeType != XmlNodeType.EndElement)
                                 {
+                                    string cases = xmlReader.GetAttribute("cases");
                                     string xmlString = xmlReader.ReadOuterXml();
                                     skipReadCall = true;
 
                                     string initialValue = "";
                                     DRAVEVIO.PCM.ObjectTypes.FI.PST.ParameterData templateParameter = new DRAVEVIO.PCM.ObjectTypes.FI.PST.ParameterData(
-                                        xmlReader.GetAttribute("cases"), xmlString, null, nso);
+                                        cases, xmlString, null, nso);
 
                                     PST.ParameterData templateParameter2 = null;
 
@@ -658,7 +657,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     confpackVersionStr), "Language Support"), "EN");
             }
 
-            resourceDirPath = Path.Combine(resourceDirPath, symbolStandard.ToString());
+            resourceDirPath = Path.Combine(resourceDirPath, symbolStandard == Terminology.IEC_61850 ? "IEC61850" : symbolStandard.ToString());
             if (!Directory.Exists(resourceDirPath))
             {
                 new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": "

@@ -56,7 +56,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             resourceFileDirectory = "";
 
             //! Work on this nso
-            if (nso.Dso.DataStructureObjectType != DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.Ied)
+            if (nso.Dso.DataStructureObjectType != DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.IED)
             {
                 //Note:
                 //Exception handling description: Log this issue especially in release, as it is an issue of the tool,
@@ -160,7 +160,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             if (!File.Exists(Path.Combine(resx_versionpath, "ad.resources")))
             {
-                PCMToolMessage LogMessage = new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + ConPackUtilities.GetLanguage(nso) + ". " + resourceManager.GetString("defaulting"), DRAVEVIO.PCM.Utility.Logging.Category.Error, "", nso.Caption);
+                PCMToolMessage LogMessage = new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + ConPackUtilities.GetStandard(nso) + ". " + resourceManager.GetString("defaulting"), DRAVEVIO.PCM.Utility.Logging.Category.Error, "", nso.Caption);
                 resx_versionpath = Path.Combine(Directory.GetParent(resx_versionpath).FullName, "IEC");
  
             }

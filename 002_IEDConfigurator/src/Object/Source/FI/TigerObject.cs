@@ -52,7 +52,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string parametersPath = "";
             string functionBlockDescPath = "";
             resourceFileDirectory = "";
-            if (nso.PCMObjectType.Type == EnumTypes.DataStructureObjectType.Logical_node_for_APP)
+            if (nso.PCMObjectType.Type == DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.Logical_node_for_APP)
             {
                 try
                 {
@@ -133,7 +133,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     functionBlockDescPath = IO.Path.Combine(functionBlockDescPath, ConPackUtilities.ConPackUtilities.GetStandard(nso));
                     if (!IO.Directory.Exists(functionBlockDescPath))
                     {
-                        new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + ConPackUtilities.ConPackUtilities.GetLanguage(nso) + ". " + resourceManager.GetString("defaulting"), Category.WARNING, "", nso.Caption);
+                        new PCMToolMessage(resourceManager.GetString("standardNotSupported") + ": " + ConPackUtilities.ConPackUtilities.GetStandard(nso) + ". " + resourceManager.GetString("defaulting"), Category.WARNING, "", nso.Caption);
                         functionBlockDescPath = IO.Path.Combine(IO.Directory.GetParent(functionBlockDescPath).FullName, "IEC");
                     }
                     resourceFileDirectory = functionBlockDescPath;
@@ -261,10 +261,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                     /*Changed for handling for multi line description. Read explicit node and create a object*/
                                     if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != System.Xml.XmlNodeType.EndElement)
                                     {
+                                        string cases = reader.GetAttribute("cases");
                                         string paramNode = reader.ReadOuterXml();
                                         itemAdded = true;
 
-                                        PST.ParameterData para = new PST.ParameterData(reader.GetAttribute("cases"), paramNode, rm, nso);
+                                        PST.ParameterData para = new PST.ParameterData(cases, paramNode, rm, nso);
                                         para.IEC61850Name = para.NativeName;
                                         if (IsIPAddress(para.NativeName))
                                         {

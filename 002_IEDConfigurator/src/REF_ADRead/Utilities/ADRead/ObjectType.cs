@@ -12,20 +12,9 @@ using PCMI = DRAVEVIO.PCM.PCMInterfaces;
 using PT = DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using PCMV = DRAVEVIO.PCM.PCMInterfaces.PCMVerbEventArgs;
 using PST = DRAVEVIO.PCM.ObjectTypes.FI.PST;
-using PCG = DRAVEVIO.PCM.Generics;
-using TDS = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Descriptions;
-using TLG = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LanguageHandling;
-using TMH = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.MultiphaseHandling;
-using TM = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Maps;
-using TUM = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.UIModification;
 using COP = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities;
-using TU = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Utilities;
-using UtilsMenu = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.Utilities.Menu;
-using TDA = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.DisableApplicationFunc;
-using LanguageSupport = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.LanguageHandling.Language_Handle;
 using LogCategory = DRAVEVIO.PCM.Utility.Logging.Category;
 using ToolMessage = DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessage;
-using PcmEvents = DRAVEVIO.PCM.Utility.Exceptions.PCMToolMessageEvents;
 
 using EnumTypes = DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.FI.Tiger.UpdateTool;
@@ -179,7 +168,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 resDir = Path.Combine(resDir, COP.ConPackUtilities.GetStandard(nso));
                 if (!Directory.Exists(resDir))
                 {
-                    new ToolMessage(resourceManager.GetString("standardNotSupported") + ": " + COP.ConPackUtilities.GetLanguage(nso) + ". " + resourceManager.GetString("defaulting"), LogCategory.Warning, "", nso.Caption);
+                    new ToolMessage(resourceManager.GetString("standardNotSupported") + ": " + COP.ConPackUtilities.GetStandard(nso) + ". " + resourceManager.GetString("defaulting"), LogCategory.Warning, "", nso.Caption);
                     resDir = Path.Combine(Directory.GetParent(resDir).FullName, "IEC");
                 }
                 if (!(File.Exists(adFileName) && System.IO.File.Exists(System.IO.Path.Combine(resDir, AD_RES_PATH + ".resources"))))
@@ -481,7 +470,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 resDir = Path.Combine(resDir, COP.ConPackUtilities.GetStandard(nso));
                 if (!Directory.Exists(resDir))
                 {
-                    new ToolMessage(resourceManager.GetString("standardNotSupported") + ": " + COP.ConPackUtilities.GetLanguage(nso) + ". " + resourceManager.GetString("defaulting"), LogCategory.Warning, "", nso.Caption);
+                    new ToolMessage(resourceManager.GetString("standardNotSupported") + ": " + COP.ConPackUtilities.GetStandard(nso) + ". " + resourceManager.GetString("defaulting"), LogCategory.Warning, "", nso.Caption);
                     resDir = Path.Combine(Directory.GetParent(resDir).FullName, "IEC");
                 }
                 if (!(File.Exists(adFileName) && System.IO.File.Exists(System.IO.Path.Combine(resDir, AD_RES_PATH + ".resources"))))
@@ -594,7 +583,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                                     multiText = curText.Replace(ptd.NativeName, ptd.NativeName + "_SG_" + i.ToString());
                                                     multiText = multiText.Insert(multiText.IndexOf("dataCategory="), "groupNumber=\"" + i.ToString() + "\" ");
                                                     DateTime dt = DateTime.Now;
-                                                    multiData = new PST.ParameterData(cases, multiText, rm);
+                                                    multiData = new PST.ParameterData(cases, multiText, rm, nso);
                                                     long t3 = DateTime.Now.Ticks;
                                                     t3 -= dt.Ticks;
                                                     parameterReaderReading += t3;

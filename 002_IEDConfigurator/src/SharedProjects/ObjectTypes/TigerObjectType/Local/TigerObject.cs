@@ -3,12 +3,8 @@ using System.Windows.Forms;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CMTInterfaces.CMTData;
-using DRAVEVIO.PCM.PCMInterfaces.Data.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
-using DRAVEVIO.PCM.PCMInterfaces.Data.SCLDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
-using DRAVEVIO.PCM.PCMInterfaces.Tools.Data.DRDataStructure;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.DRInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.MonitoringInterfaces;
@@ -19,7 +15,6 @@ using DRAVEVIO.PCM.Tools.ICMInterfaces;
 using DRAVEVIO.PCM.Tools.LCT;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.Utility.Logging;
-using DRAVEVIO.PCM.Utility.Notification;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.SMTInterfaces.SMTCapability;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI

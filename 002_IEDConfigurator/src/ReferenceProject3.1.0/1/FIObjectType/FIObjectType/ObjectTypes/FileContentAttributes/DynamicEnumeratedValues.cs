@@ -1,6 +1,5 @@
 using System;
 using DRAVEVIO.PCM.Data;
-using DRAVEVIO.PCM.PropertyDefinitions;
 
 namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 {

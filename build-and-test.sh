@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds everything in the solution and runs all tests under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build IEDTools.slnx
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/*/bin/Debug/net48/*.Tests.dll -parallel none
