@@ -86,7 +86,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
         private class Loader
         {
             private readonly PCMKernel kernel;
-            private readonly Dictionary<string, DataStructureObjectType> declaredKinds = new Dictionary<string, DataStructureObjectType>();
             private readonly Dictionary<string, DataStructureObject> objectsById = new Dictionary<string, DataStructureObject>();
 
             public Loader(PCMKernel kernel)
@@ -98,7 +97,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
             {
                 string name = Required(element, "name");
                 DataStructureObjectType kind = ParseKind(element, Required(element, "kind"));
-                declaredKinds[name] = kind;
                 kernel.RegisterObjectType(name, new PlainObjectType(name, kind));
                 foreach (XmlElement property in element.SelectNodes("property"))
                     kernel.DefineProperty(name, Attribute(property, "table", DataStructureObject.DefaultTable), Spec(property));
@@ -153,9 +151,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
             {
                 if (element.HasAttribute("kind"))
                     return ParseKind(element, element.GetAttribute("kind"));
-                DataStructureObjectType kind;
-                if (declaredKinds.TryGetValue(typeName, out kind))
-                    return kind;
                 IPCMObjectType registered = kernel.GetObjectTypeDescriptorInstance(typeName);
                 if (registered != null)
                     return registered.Type;
