@@ -12,10 +12,11 @@
 //   create <parent node> <object type>      creates an object (ObjectCreate hooks run)
 //   open | close                            opens / closes the project (ProjectOpen hooks and events)
 //   verbs <node> | click <node> <verb caption> | docs <node>
-//   import <node> <file>                    imports an SCL file as the configuration wizard does
+//   import <node> [<file>]                  imports an SCL file as the configuration wizard does
 //   brokers <node>                          calls every dispatcher and type-data getter for the node
 //   resync <tool name> <node>               the configuration data server's CDSResyncControlsEvent
 // Every command prints the properties of the nodes it touched afterwards ("node <caption>").
+// The windows the plug-in opens can be answered by the run itself: EXAMPLEHOST_ANSWERS, see CommandsVerbs.cs.
 
 using System;
 using System.Collections;
@@ -56,6 +57,7 @@ namespace ExampleHost
                 Console.Error.WriteLine("Unknown command: " + args[1]);
                 return 2;
             }
+            AnswerDialogs(); // EXAMPLEHOST_ANSWERS, see CommandsVerbs.cs
             command.Invoke(null, new object[] { args.Skip(2).ToArray() });
             return 0;
         }
@@ -80,7 +82,8 @@ namespace ExampleHost
             IPCMNavigatorStructureObject parent = Node(args[0]);
             IPCMNavigatorStructureObject nso = kernel.Navigator.GetStructure(parent.StructureType).CreateObject(parent, args[1]);
             PrintNode(nso);
-            Application.Run(); // the wizard, when one was started, ends the run when it closes
+            RunWindows(); // until the wizard, when one was started, is closed
+            PrintTree(kernel.Navigator.GetStructure(parent.StructureType).GetRoot());
         }
 
         private static void Command_Open(string[] args)
@@ -113,8 +116,7 @@ namespace ExampleHost
                 return;
             }
             verb.PerformClick(nso);
-            if (Application.OpenForms.Count > 0)
-                Application.Run(Application.OpenForms[0]);
+            RunWindows();
             PrintNode(nso);
         }
 
@@ -193,7 +195,7 @@ namespace ExampleHost
         /// <summary>Prints a value: collections item by item, other objects with their simple properties.</summary>
         private static void Print(string label, object value, string indent = "", int depth = 0)
         {
-            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum || value is Version || value is Guid)
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum || value is Version || value is Guid || value is CultureInfo)
             {
                 Console.WriteLine(indent + label + " = " + (value ?? "(null)"));
                 return;

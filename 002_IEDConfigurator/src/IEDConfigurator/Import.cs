@@ -153,7 +153,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 			Guid nsoGuid;
 			string IP="";
 
-			if(iedName=="")
+			if(String.IsNullOrEmpty(iedName))
 			{
 				MessageBox.Show(resourceManager.GetString("operationWasCanceled")+"\n\n"+
 					resourceManager.GetString("iedNameEmpty"),

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Resources;
 using System.Xml;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
@@ -11,22 +13,23 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.PST
     /// &lt;XMLFrag xmlns:commonSA="commonSA.dravevio.com"&gt;
     ///   &lt;commonSA:Object type="Function"&gt;
     ///     &lt;commonSA:Name&gt;...&lt;/commonSA:Name&gt;
-    ///     &lt;commonSA:Node id="..." name="..."&gt;...&lt;/commonSA:Node&gt;
+    ///     &lt;commonSA:Node id="..." name="..."&gt;
+    ///       &lt;commonSA:Parameters&gt; &lt;commonSA:Parameter name="..." description="..." /&gt; &lt;/commonSA:Parameters&gt;
+    ///     &lt;/commonSA:Node&gt;
     ///     &lt;commonSA:Menu id="..." name="..."&gt;
     ///       &lt;commonSA:Menu id="..." name="..."&gt; ... &lt;/commonSA:Menu&gt;
     ///       &lt;commonSA:ParameterRef name="native name" /&gt;
     ///     &lt;/commonSA:Menu&gt;
     ///   &lt;/commonSA:Object&gt;
-    ///   &lt;commonSA:Object type="FUNCTIONGROUP"&gt;
-    ///     &lt;commonSA:Name&gt;...&lt;/commonSA:Name&gt;
-    ///     &lt;commonSA:Node id="..." name="..." /&gt;
-    ///   &lt;/commonSA:Object&gt;
+    ///   &lt;commonSA:Object type="FUNCTIONGROUP"&gt; ... &lt;/commonSA:Object&gt;
     /// &lt;/XMLFrag&gt;
     /// </code>
-    /// The root menu is the function group (its Node id and name); it holds a menu for each Menu of
-    /// the function, and each ParameterRef becomes an entry linked to that parameter. Captions are
-    /// the texts of the menu names (the parameter names for entries) in the resources, or the names
-    /// themselves when there are no resources or no text.
+    /// The root menu stands for the function (the id of its Node) and has no caption: the object type
+    /// gives it the caption of the node asked for. It holds a menu for each Menu of the function (the
+    /// object type has already wrapped several of them in a menu of the function group), and each
+    /// ParameterRef becomes an entry linked to that parameter. Captions are the texts of the menu names
+    /// and of the parameters' descriptions (the parameter name when the fragment has no such parameter)
+    /// in the resources, or the keys themselves when there are no resources or no text.
     /// </summary>
     public class MenuBuilder
     {
@@ -37,42 +40,42 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.PST
         /// </summary>
         /// <param name="menuDocument">Menu fragment (see the class description)</param>
         /// <param name="resources">Texts (the AD's ad.resources), may be null</param>
-        /// <returns>The root menu; its caption is empty when the fragment has no function group</returns>
+        /// <returns>The root menu, with an empty caption; without menus when the fragment has no function</returns>
         public IParameterMenu GetMenu(XmlDocument menuDocument, ResourceManager resources)
         {
-            ParameterMenu root = new ParameterMenu("");
             XmlElement fragment = menuDocument.DocumentElement;
-            if (fragment == null)
-                return root;
-
             XmlElement function = null;
-            foreach (XmlNode node in fragment.ChildNodes)
+            if (fragment != null)
             {
-                XmlElement obj = node as XmlElement;
-                if (!IsCommonSA(obj, "Object"))
-                    continue;
-                string type = obj.GetAttribute("type").ToUpperInvariant();
-                if (type == "FUNCTION" && function == null)
+                foreach (XmlNode node in fragment.ChildNodes)
                 {
-                    function = obj;
-                }
-                else if (type == "FUNCTIONGROUP" && root.Name == "")
-                {
-                    XmlElement groupNode = FirstChild(obj, "Node");
-                    if (groupNode != null)
+                    XmlElement obj = node as XmlElement;
+                    if (IsCommonSA(obj, "Object") && string.Compare(obj.GetAttribute("type"), "FUNCTION", StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
-                        root = new ParameterMenu(groupNode.GetAttribute("id"));
-                        root.Caption = GetText(resources, groupNode.GetAttribute("name"));
+                        function = obj;
+                        break;
                     }
                 }
             }
+            if (function == null)
+                return new ParameterMenu("");
 
-            if (function != null)
-                AddMenus(root, function, resources);
+            XmlElement functionNode = FirstChild(function, "Node");
+            ParameterMenu root = new ParameterMenu(functionNode != null ? functionNode.GetAttribute("id") : "");
+
+            // description (text key) of each parameter of the fragment
+            Dictionary<string, string> descriptions = new Dictionary<string, string>();
+            foreach (XmlElement parameter in fragment.GetElementsByTagName("Parameter", CommonSANamespace))
+            {
+                if (!descriptions.ContainsKey(parameter.GetAttribute("name")) && parameter.HasAttribute("description"))
+                    descriptions.Add(parameter.GetAttribute("name"), parameter.GetAttribute("description"));
+            }
+
+            AddMenus(root, function, resources, descriptions);
             return root;
         }
 
-        private static void AddMenus(ParameterMenu parent, XmlElement element, ResourceManager resources)
+        private static void AddMenus(ParameterMenu parent, XmlElement element, ResourceManager resources, Dictionary<string, string> descriptions)
         {
             foreach (XmlNode node in element.ChildNodes)
             {
@@ -82,14 +85,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.PST
                     ParameterMenu menu = new ParameterMenu(child.GetAttribute("id"));
                     menu.Caption = GetText(resources, child.GetAttribute("name"));
                     menu.Parent = parent;
-                    AddMenus(menu, child, resources);
+                    AddMenus(menu, child, resources, descriptions);
                     parent.addMenu(menu);
                 }
                 else if (IsCommonSA(child, "ParameterRef"))
                 {
                     string parameterName = child.GetAttribute("name");
+                    string description;
+                    if (!descriptions.TryGetValue(parameterName, out description))
+                        description = parameterName;
                     ParameterMenu entry = new ParameterMenu(parameterName);
-                    entry.Caption = GetText(resources, parameterName);
+                    entry.Caption = GetText(resources, description);
                     entry.LinkedParameter = parameterName;
                     entry.Parent = parent;
                     parent.addMenu(entry);

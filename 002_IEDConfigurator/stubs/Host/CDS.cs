@@ -6,6 +6,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Xml;
+using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
@@ -23,15 +26,44 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces
 
         /// <summary>The instance data of the IED the node belongs to, null if it belongs to no IED.</summary>
         IIED GetRootIEDObject(IPCMNavigatorStructureObject nso);
+
+        /// <summary>Stores the instance data of an IED into the project.</summary>
+        void Store(IIED ied);
     }
 }
 
 namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
 {
-    /// <summary>Instance data of one IED in the CDS.</summary>
-    public interface IIED
+    /// <summary>Instance data of one IED in the CDS: its own application configuration, its display, its hardware.</summary>
+    public interface IIED : IApplication
     {
         ILHMIDisplay LHMIDisplay { get; }
+
+        IHardwareModule[] HardwareModules { get; }
+
+        /// <summary>Adds a hardware module (name: the I/O logical node it serves) of a module type.</summary>
+        IHardwareModule AddHardwareModule(string name, string typeName);
+    }
+
+    /// <summary>A function (function block instance) of an application configuration, with its place on the ACT sheets.</summary>
+    public interface IFunction
+    {
+        /// <summary>Logical node reference of the function, e.g. "LD0.XGGIO120".</summary>
+        string Name { get; }
+
+        /// <summary>ACT sheet the function is drawn on, null while it is not placed.</summary>
+        string Sheet { get; set; }
+
+        Point Position { get; set; }
+    }
+
+    /// <summary>A hardware module of an IED.</summary>
+    public interface IHardwareModule
+    {
+        string Name { get; }
+
+        /// <summary>Internal type name of the module's hardware module type.</summary>
+        string TypeName { get; }
     }
 
     /// <summary>The IED's local HMI display (single line diagram) configuration.</summary>
@@ -44,6 +76,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData
     /// <summary>An application configuration in the CDS.</summary>
     public interface IApplication
     {
+        IFunction[] Functions { get; }
+
+        /// <summary>Adds a function of that name.</summary>
+        IFunction AddFunction(string name);
     }
 }
 
@@ -166,7 +202,11 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
 {
-    /// <summary>The in-memory configuration data server: one instance data set per IED.</summary>
+    /// <summary>
+    /// The in-memory configuration data server: one instance data set per IED, made when first asked for
+    /// from what the project holds (a function per Function node under the IED, named by its FunctionID,
+    /// else its caption). Store writes an IED's data to &lt;PCMDataLocation&gt;/CDS/&lt;IED guid&gt;.xml (the stand-in's project database).
+    /// </summary>
     public class PCMConfigurationDataServer : IPCMConfigurationDataServer
     {
         private readonly Dictionary<Guid, IED> ieds = new Dictionary<Guid, IED>();
@@ -184,10 +224,65 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
             IED ied;
             if (!ieds.TryGetValue(iedNso.GuidValue, out ied))
             {
-                ied = new IED();
+                ied = new IED(Path.Combine(Path.Combine(iedNso.Kernel.PCMDataLocation, "CDS"), iedNso.GuidValue + ".xml"));
+                foreach (IPCMNavigatorStructureObject child in iedNso.GetAllNodesOnObject())
+                {
+                    if (child.Dso.DataStructureObjectType == DataStructureObjectType.Function)
+                        ied.AddFunction(FunctionName(child.Dso, child.Caption));
+                }
                 ieds.Add(iedNso.GuidValue, ied);
             }
             return ied;
+        }
+
+        public void Store(IIED ied)
+        {
+            IED data = (IED)ied;
+            XmlDocument document = new XmlDocument();
+            XmlElement root = (XmlElement)document.AppendChild(document.CreateElement("IED"));
+            foreach (IFunction function in data.Functions)
+            {
+                XmlElement element = (XmlElement)root.AppendChild(document.CreateElement("Function"));
+                element.SetAttribute("name", function.Name);
+                if (function.Sheet != null)
+                {
+                    element.SetAttribute("sheet", function.Sheet);
+                    element.SetAttribute("x", XmlConvert.ToString(function.Position.X));
+                    element.SetAttribute("y", XmlConvert.ToString(function.Position.Y));
+                }
+            }
+            foreach (IHardwareModule module in data.HardwareModules)
+            {
+                XmlElement element = (XmlElement)root.AppendChild(document.CreateElement("HardwareModule"));
+                element.SetAttribute("name", module.Name);
+                element.SetAttribute("type", module.TypeName);
+            }
+            if (data.LHMIDisplay.Configuration != null)
+                root.AppendChild(document.CreateElement("LHMIDisplay")).InnerText = data.LHMIDisplay.Configuration;
+            Directory.CreateDirectory(Path.GetDirectoryName(data.StoreFile));
+            document.Save(data.StoreFile);
+        }
+
+        private static string FunctionName(IDataStructureObject dso, string caption)
+        {
+            foreach (string table in new[] { "Default", "DRAVEVIOParameterDataPropertyTable" })
+            {
+                if (dso.HasPropertyTable(table) && dso.HasProperty("FunctionID", table) && dso.GetPropertyValue("FunctionID", table) != null)
+                    return dso.GetPropertyValue("FunctionID", table).ToString();
+            }
+            return caption;
+        }
+
+        /// <summary>The handlers subscribed to CDSResyncControlsEvent ("Class.Method"), in the order they were added.</summary>
+        public string[] ResyncSubscribers
+        {
+            get
+            {
+                CDSResyncControlsEventHandler handler = CDSResyncControlsEvent;
+                if (handler == null)
+                    return new string[0];
+                return Array.ConvertAll(handler.GetInvocationList(), d => d.Method.DeclaringType.Name + "." + d.Method.Name);
+            }
         }
 
         /// <summary>Tells the subscribed tools to resync with the data below rootObjectId.</summary>
@@ -201,16 +296,65 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
         private class IED : IIED
         {
             private readonly LHMIDisplay display = new LHMIDisplay();
+            private readonly List<IFunction> functions = new List<IFunction>();
+            private readonly List<IHardwareModule> modules = new List<IHardwareModule>();
+
+            public IED(string storeFile)
+            {
+                StoreFile = storeFile;
+            }
+
+            public string StoreFile { get; private set; }
 
             public ILHMIDisplay LHMIDisplay
             {
                 get { return display; }
+            }
+
+            public IFunction[] Functions
+            {
+                get { return functions.ToArray(); }
+            }
+
+            public IHardwareModule[] HardwareModules
+            {
+                get { return modules.ToArray(); }
+            }
+
+            public IFunction AddFunction(string name)
+            {
+                Function function = new Function { Name = name };
+                functions.Add(function);
+                return function;
+            }
+
+            public IHardwareModule AddHardwareModule(string name, string typeName)
+            {
+                HardwareModule module = new HardwareModule { Name = name, TypeName = typeName };
+                modules.Add(module);
+                return module;
             }
         }
 
         private class LHMIDisplay : ILHMIDisplay
         {
             public string Configuration { get; set; }
+        }
+
+        private class Function : IFunction
+        {
+            public string Name { get; set; }
+
+            public string Sheet { get; set; }
+
+            public Point Position { get; set; }
+        }
+
+        private class HardwareModule : IHardwareModule
+        {
+            public string Name { get; set; }
+
+            public string TypeName { get; set; }
         }
     }
 }

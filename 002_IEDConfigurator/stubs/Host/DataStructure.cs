@@ -1,6 +1,7 @@
 // Stands in for the PCM engineering framework (host): the data objects of a project and their property
 // tables. One data object can sit in several structures (it then has one node in each); its properties
-// live in named property tables ("Default" when a call gives no table name).
+// live in named property tables ("Default" when a call gives no table name). Setting a value of an object
+// that sits in a structure calls the PropertyChange hook of its object type (PCMKernel.PropertyValueSet).
 
 using System;
 using System.Collections;
@@ -163,6 +164,9 @@ namespace DRAVEVIO.PCM.Data
 
         public DataStructureObjectType DataStructureObjectType { get; private set; }
 
+        /// <summary>Told of every value set (object, table, property, old value, new value); set by the structure it is put in.</summary>
+        internal Action<DataStructureObject, string, string, object, object> PropertyValueSet { get; set; }
+
         /// <summary>The structures (DataStructureType values) the object sits in.</summary>
         public ArrayList DataStructureTypeCollection
         {
@@ -199,9 +203,17 @@ namespace DRAVEVIO.PCM.Data
             SetPropertyValue(propertyName, DefaultTable, value);
         }
 
+        /// <summary>
+        /// Sets a value; once the object is in a structure, the kernel is told of it (PropertyValueSet),
+        /// which calls the PropertyChange hook of the object's type as the framework does for every value set.
+        /// </summary>
         public void SetPropertyValue(string propertyName, string tableName, object value)
         {
-            Table(tableName).SetValue(propertyName, value);
+            PropertyBag table = Table(tableName);
+            object oldValue = table.GetValue(propertyName);
+            table.SetValue(propertyName, value);
+            if (PropertyValueSet != null)
+                PropertyValueSet(this, table.Name, propertyName, oldValue, value);
         }
 
         public PropertySpec GetPropertySpec(string propertyName)

@@ -1,7 +1,8 @@
 // Stands in for the PCM engineering framework (host): the kernel an object type plug-in is initialized
 // with, the object type interfaces and hooks a plug-in implements, and the in-memory kernel of the
 // stand-in. Object types are registered on the kernel by name; the kernel calls an object type's hooks
-// when a property is set through it (SetProperty) or an object is created (IPCMNavigatorStructure.CreateObject).
+// when a property of an object in a structure is set (SetProperty, IDataStructureObject.SetPropertyValue)
+// or an object is created (IPCMNavigatorStructure.CreateObject).
 
 using System;
 using System.Collections.Generic;
@@ -9,6 +10,7 @@ using System.ComponentModel;
 using System.Drawing;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.Utility.Exceptions;
 using SCLImportLib;
 
 namespace DRAVEVIO.PCM.PCMInterfaces
@@ -265,23 +267,46 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
         }
 
         /// <summary>
-        /// Sets a property of the default table as the framework's property grid does: the value is set,
-        /// then the object type's IPCMStructureHooks.PropertyChange is called.
+        /// Sets a property of the default table as the framework's property grid does: the value is set
+        /// through the data object, which calls the object type's IPCMStructureHooks.PropertyChange.
         /// </summary>
         public void SetProperty(IPCMNavigatorStructureObject nso, string propertyName, object value)
         {
             SetProperty(nso, propertyName, DataStructureObject.DefaultTable, value);
         }
 
-        /// <summary>Sets a property of a table and calls the PropertyChange hook.</summary>
+        /// <summary>Sets a property of a table (the PropertyChange hook runs).</summary>
         public void SetProperty(IPCMNavigatorStructureObject nso, string propertyName, string tableName, object value)
         {
-            string table = DataStructureObject.Normalize(tableName);
-            object oldValue = nso.Dso.GetPropertyValue(propertyName, table);
-            nso.Dso.SetPropertyValue(propertyName, table, value);
-            IPCMStructureHooks hooks = nso.PCMObjectType as IPCMStructureHooks;
-            if (hooks != null)
-                hooks.PropertyChange(table, propertyName, oldValue, value, nso);
+            nso.Dso.SetPropertyValue(propertyName, DataStructureObject.Normalize(tableName), value);
+        }
+
+        /// <summary>
+        /// A value of a data object in a structure has been set (by the property grid, a tool or an object
+        /// type): as the framework does, the object type's IPCMStructureHooks.PropertyChange is called with
+        /// the object's node in the active structure, else in the first structure holding it. A hook that
+        /// sets a value itself is called again for that value; a hook that fails is logged (PCMToolException).
+        /// </summary>
+        internal void PropertyValueSet(DataStructureObject dso, string tableName, string propertyName, object oldValue, object newValue)
+        {
+            IPCMNavigatorStructureObject nso = navigator.ActiveStructure.GetObject(dso);
+            foreach (IPCMNavigatorStructure structure in navigator.GetStructures())
+            {
+                if (nso != null)
+                    break;
+                nso = structure.GetObject(dso);
+            }
+            IPCMStructureHooks hooks = nso != null ? nso.PCMObjectType as IPCMStructureHooks : null;
+            if (hooks == null)
+                return;
+            try
+            {
+                hooks.PropertyChange(tableName, propertyName, oldValue, newValue, nso);
+            }
+            catch (Exception e)
+            {
+                new PCMToolException(e);
+            }
         }
 
         /// <summary>Declares a property every new object of the type gets (CreateObject).</summary>

@@ -207,6 +207,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Implementations
         {
             if (!dso.DataStructureTypeCollection.Contains(StructureType))
                 dso.DataStructureTypeCollection.Add(StructureType);
+            dso.PropertyValueSet = kernel.PropertyValueSet;
         }
 
         private void Forget(PCMNavigatorStructureObject node)

@@ -2,6 +2,7 @@
 // types when a project has been opened or closed.
 
 using System;
+using System.Linq;
 using DRAVEVIO.PCM.Data.Events;
 
 namespace DRAVEVIO.PCM.Data.Events
@@ -48,6 +49,17 @@ namespace DRAVEVIO.PCM.Data
 
         /// <summary>Raised after a project has been closed.</summary>
         public event ProjectClosedPostEventHandler CloseProjectPostEvent;
+
+        /// <summary>The handlers subscribed to the open and close events ("Class.Method"), open first.</summary>
+        public string[] Subscribers
+        {
+            get
+            {
+                Delegate[] open = OpenProjectPostEvent == null ? new Delegate[0] : OpenProjectPostEvent.GetInvocationList();
+                Delegate[] close = CloseProjectPostEvent == null ? new Delegate[0] : CloseProjectPostEvent.GetInvocationList();
+                return Array.ConvertAll(open.Concat(close).ToArray(), d => d.Method.DeclaringType.Name + "." + d.Method.Name);
+            }
+        }
 
         /// <summary>Tells the subscribers that the project has been opened.</summary>
         public void RaiseOpenProjectPost()

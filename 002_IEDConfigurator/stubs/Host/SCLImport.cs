@@ -1,12 +1,15 @@
 // Stands in for the PCM engineering framework (host): its SCL import tool ("SCLImport") and SCL handler
-// ("SCLHandler"). The stand-in imports from an SCL file (.cid/.scd/.icd, IEC 61850-6) what the plug-in
-// reads back: the IED's type into the property "SCLIedType" and, with the communication section, the
-// IED's IP address into the property "IP" (default property table; the properties are created if missing).
+// ("SCLHandler"). The stand-in imports from an SCL file (.cid/.scd/.icd, IEC 61850-6) the visible part
+// and nothing more: the IED's type into the property "SCLIedType" (default property table; created if
+// missing) and one child node per logical device of the IED (object type "Logical Device", caption the
+// LDevice's inst; a child of that caption that is there already is kept).
 
 using System;
 using System.Xml;
 using DRAVEVIO.PCM.Data;
+using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Implementations;
 
 namespace SCLImportLib
 {
@@ -19,7 +22,10 @@ namespace SCLImportLib
 
     public class SCLImportTool : ISCLImport
     {
-        /// <summary>Imports the IED and its communication.</summary>
+        /// <summary>Object type name of the logical device nodes the import creates.</summary>
+        public const string LOGICAL_DEVICE_TYPE = "Logical Device";
+
+        /// <summary>Imports the IED (the communication section does not matter to the stand-in).</summary>
         public void Import(string sclFileName, string iedName, IPCMNavigatorStructureObject nso)
         {
             Import(sclFileName, iedName, nso, true, null);
@@ -43,12 +49,15 @@ namespace SCLImportLib
 
             Store(nso.Dso, "SCLIedType", ied.GetAttribute("type"));
 
-            if (importCommunication)
+            PCMNavigatorStructureObject node = (PCMNavigatorStructureObject)nso;
+            foreach (XmlNode lDevice in ied.GetElementsByTagName("*"))
             {
-                XmlElement connectedAP = FindElement(scl.DocumentElement, "ConnectedAP", "iedName", iedName);
-                XmlElement ip = connectedAP == null ? null : FindElement(connectedAP, "P", "type", "IP");
-                if (ip != null)
-                    Store(nso.Dso, "IP", ip.InnerText.Trim());
+                string inst = ((XmlElement)lDevice).GetAttribute("inst");
+                if (lDevice.LocalName != "LDevice" || inst == "" || node.Children.Exists(c => c.Caption == inst))
+                    continue;
+                DataStructureObject logicalDevice = new DataStructureObject(LOGICAL_DEVICE_TYPE, DataStructureObjectType.CONTAINER);
+                logicalDevice.Caption = inst;
+                node.Structure.Add(logicalDevice, node);
             }
         }
 

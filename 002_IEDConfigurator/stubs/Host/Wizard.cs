@@ -1,7 +1,8 @@
 // Stands in for the PCM engineering framework (host): its configuration wizard form, which an object type
-// opens for a new object. The stand-in shows the object and has Finish and Cancel buttons: Finish raises
-// FinishClick and closes the wizard (DialogResult.OK), Cancel closes it (DialogResult.Cancel); closing
-// raises FormClosed as any form does.
+// opens for a new object. The stand-in shows the object, a box for the configuration file (SCL) to import
+// and Finish and Cancel buttons: Finish imports the file when one is given (the object type's
+// IPCMConfigurationWizardBroker.ImportConfigurationFromWizard), raises FinishClick and closes the wizard
+// (DialogResult.OK); Cancel closes it (DialogResult.Cancel); closing raises FormClosed as any form does.
 
 using System;
 using System.Drawing;
@@ -25,12 +26,15 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
 
     public class PCMConfigurationWizard : Form
     {
+        private readonly IPCMNavigatorStructureObject nso;
         private readonly Panel wizardControl;
+        private readonly TextBox fileBox;
         private readonly Button finishButton;
         private readonly Button cancelButton;
 
         public PCMConfigurationWizard(IPCMNavigatorStructureObject nso)
         {
+            this.nso = nso;
             Text = "Configuration Wizard - " + nso.Caption;
             ClientSize = new Size(420, 200);
 
@@ -41,7 +45,16 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
             description.Padding = new Padding(12);
             description.Text = "Object: " + nso.Caption + "\r\nType: " + nso.PCMObjectType.Name
                 + "\r\nStructure: " + nso.StructureType;
+            Label fileLabel = new Label();
+            fileLabel.Dock = DockStyle.Bottom;
+            fileLabel.Height = 20;
+            fileLabel.Padding = new Padding(12, 0, 12, 0);
+            fileLabel.Text = "Configuration file to import (.cid), empty for none:";
+            fileBox = new TextBox();
+            fileBox.Dock = DockStyle.Bottom;
             wizardControl.Controls.Add(description);
+            wizardControl.Controls.Add(fileLabel);
+            wizardControl.Controls.Add(fileBox);
 
             finishButton = new Button();
             finishButton.Text = "Finish";
@@ -75,9 +88,19 @@ namespace DRAVEVIO.PCM.PCMConfigurationWizard
             return wizardControl;
         }
 
+        /// <summary>The configuration file chosen in the wizard, empty for none.</summary>
+        public string ConfigurationFile
+        {
+            get { return fileBox.Text.Trim(); }
+            set { fileBox.Text = value; }
+        }
+
         /// <summary>Finishes the wizard as the Finish button does.</summary>
         public void PerformFinish()
         {
+            IPCMConfigurationWizardBroker broker = nso.PCMObjectType as IPCMConfigurationWizardBroker;
+            if (ConfigurationFile != "" && broker != null)
+                broker.ImportConfigurationFromWizard(nso, System.IO.Path.GetFullPath(ConfigurationFile));
             EventHandler handler = FinishClick;
             if (handler != null)
                 handler(this, EventArgs.Empty);

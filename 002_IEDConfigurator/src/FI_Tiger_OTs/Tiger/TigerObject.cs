@@ -256,6 +256,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     List<IParameterTypeData> tempParameterInParameterList = new List<IParameterTypeData>();
                     DateTime executionSWStart = DateTime.Now;
 
+                    try
+                    {
                     while (xmlReader.Read())
                     {
                         parameterLooperCount++;
@@ -355,6 +357,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             }
                         }
                     }
+                    }
+                    catch (XmlException ex)
+                    {
+                        new PCMToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, Category.ErrorDeveloper);
+                        xmlReader.Close();
+                        return null;
+                    }
                     xmlReader.Close();
 
                     long timeDif = DateTime.Now.Ticks;
@@ -440,7 +449,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             string resourceDirectoryPath = "";
             resourceDirectoryPath = Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(),
-                confpackVersionStr), "Language Support"), tempCulture.Name.Substring(0, 2));
+                confpackVersionStr), "Language Support"), tempCulture.Name.Substring(0, 2).ToUpperInvariant());
             if (!Directory.Exists(resourceDirectoryPath))
                 resourceDirectoryPath = Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(),
                     confpackVersionStr), "Language Support"), tempCulture.Name);
@@ -639,7 +648,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 localized = currentCulture.Name;
             if (!Directory.Exists(Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(), confpackVersionStr), "Language Support"), localized))
                 && localized.Length > 1)
-                localized = localized.Substring(0, 2);
+                localized = localized.Substring(0, 2).ToUpperInvariant();
 
             if ((currentCulture != null) && (currentCulture.Name != null) && (localized.Length > 1))
                 resourceDirPath = Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(), confpackVersionStr), "Language Support"), localized);
@@ -746,7 +755,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 string adUri = "t_conf_2";
                 if (splitArr.Length > 0)
                     adBaseUri = splitArr[splitArr.Length - 1].ToUpperInvariant().Trim();
-                splitArr = adFilePath.Split('\\');
+                splitArr = adFilePath.Split(Path.DirectorySeparatorChar);
                 if (splitArr.Length > 0)
                     adUri = splitArr[splitArr.Length - 1].ToUpperInvariant().Trim();
                 if (adBaseUri != adUri)

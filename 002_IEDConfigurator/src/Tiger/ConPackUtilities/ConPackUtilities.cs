@@ -30,16 +30,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         public const string AD_FILE_PROPERTY = "ADFilePath";
         /// <summary>IED property holding the device (type data) file of the IED.</summary>
         public const string DEVICE_FILE_PROPERTY = "DeviceFilePath";
+        /// <summary>Complete application design of a connectivity package version (all its functions).</summary>
+        public const string COMPLETE_AD_FILE_NAME = "pc00_complete.xml";
         /// <summary>Default device (type data) file name in an application design folder.</summary>
         public const string DEVICE_FILE_NAME = "device.xml";
         /// <summary>IED property marking a configuration read/write (CRW) in progress.</summary>
         public const string CRW_ONGOING_PROPERTY = "CRWOngoing";
-        /// <summary>IED property holding the logical nodes of the IED's configuration data.</summary>
-        public const string CDS_LOGICAL_NODES_PROPERTY = "CDSLogicalNodes";
-        /// <summary>IED property holding the hardware modules of the IED's configuration data.</summary>
-        public const string CDS_HARDWARE_MODULES_PROPERTY = "CDSHardwareModules";
-        /// <summary>IED property holding the ACT layout of the IED.</summary>
-        public const string ACT_LAYOUT_PROPERTY = "ACTLayout";
         /// <summary>File of the LHMI display configuration on the IED.</summary>
         public const string LHMI_DISPLAY_FILE = "LHMI/display.xml";
         /// <summary>Index of the version letter in the order code.</summary>
@@ -88,7 +84,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
         /// <summary>
         /// Gets the application design (AD) file of the IED the node belongs to: the IED's ADFilePath
-        /// property, else the AD file of the connectivity package version its order code gives.
+        /// property, else the AD file of the connectivity package version its order code gives
+        /// (ad.xml in the version's folder, the version's complete AD pc00_complete.xml when there is none).
         /// </summary>
         /// <param name="nso">IED node or a node under it</param>
         /// <returns>Path of the AD file</returns>
@@ -103,7 +100,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             OrderCodeVersionInfo info = GetOrderCodeVersionInfo(iedNso);
             if (info == null)
                 throw new InvalidOperationException("The application design of " + iedNso.Caption + " is not known: no AD file is set and the order code gives no connectivity package version.");
-            return Path.Combine(Path.Combine(GetDescriptionFileDirectory(iedNso), info.ConPack_Version), TigerObject.AD_FILE_PATH);
+            string versionDir = Path.Combine(GetDescriptionFileDirectory(iedNso), info.ConPack_Version);
+            path = Path.Combine(versionDir, TigerObject.AD_FILE_PATH);
+            if (!File.Exists(path))
+                path = Path.Combine(versionDir, COMPLETE_AD_FILE_NAME);
+            return path;
         }
 
         /// <summary>
@@ -623,17 +624,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         #region Configuration data of the IED
 
         /// <summary>
-        /// Puts a pre-configuration into the IED's configuration data: the logical nodes of the list
-        /// (e.g. "LD0.XGGIO120", "CSWI1") and, when a pre-configuration SCL file is given, those of its
-        /// logical devices; optionally creates the hardware modules of the I/O nodes and stores the data.
-        /// The logical nodes are kept in the IED's property CDSLogicalNodes, which starts from the
-        /// FunctionIDs of the IED's function nodes.
+        /// Puts a pre-configuration into the IED's configuration data (the configuration data server's
+        /// instance data of the IED): a function for each logical node of the list (e.g. "LD0.XGGIO120",
+        /// "CSWI1") and, when a pre-configuration SCL file is given, for each logical node of its logical
+        /// devices; a function already there is kept. Optionally creates the hardware modules of the I/O
+        /// nodes and stores the data.
         /// </summary>
         /// <param name="nso">IED node or a node under it</param>
         /// <param name="logicalNodes">Logical nodes to put in</param>
         /// <param name="iedTypeName">Object type name the IED must have (e.g. "REF615")</param>
         /// <param name="preConfigurationFile">SCL file with further logical nodes; null or empty for none</param>
-        /// <param name="application">Application the nodes belong to; null for the IED's own</param>
+        /// <param name="application">Application the functions go into; null for the IED's own</param>
         /// <param name="createHWModules">true to create the hardware modules of the I/O nodes</param>
         /// <param name="storeCDS">true to store the configuration data afterwards</param>
         /// <returns>true when the pre-configuration was put in</returns>
@@ -653,22 +654,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 if (!string.IsNullOrEmpty(preConfigurationFile))
                     nodes.AddRange(ReadLogicalNodesFromSCL(preConfigurationFile));
 
-                // The configuration data starts from the functions the IED already has.
-                List<string> known = new List<string>(GetStringList(iedNso, CDS_LOGICAL_NODES_PROPERTY));
-                if (!iedNso.Dso.HasProperty(CDS_LOGICAL_NODES_PROPERTY))
-                {
-                    foreach (IPCMNavigatorStructureObject child in iedNso.GetAllNodesOnObject())
-                    {
-                        if (child.Dso.DataStructureObjectType == DataStructureObjectType.Function && !known.Contains(GetFunctionId(child)))
-                            known.Add(GetFunctionId(child));
-                    }
-                }
+                IApplication target = application != null ? application : GetIEDData(iedNso);
+                List<string> present = new List<string>();
+                foreach (IFunction function in target.Functions)
+                    present.Add(function.Name);
                 foreach (string node in nodes)
                 {
-                    if (!known.Contains(node))
-                        known.Add(node);
+                    if (present.Contains(node))
+                        continue;
+                    target.AddFunction(node);
+                    present.Add(node);
                 }
-                SetProperty(iedNso, CDS_LOGICAL_NODES_PROPERTY, typeof(string[]), known.ToArray());
 
                 if (createHWModules)
                     CreateHWModules(iedNso, nodes, iedTypeName);
@@ -685,10 +681,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         /// <summary>
-        /// Creates the hardware modules of the I/O logical nodes of a list: each node whose logical node
-        /// (the part after the logical device) a hardware module type of the IED's type data names
-        /// (logicalNode attribute) gets a module of that type. The modules ("&lt;node&gt;=&lt;module type&gt;")
-        /// are kept in the IED's property CDSHardwareModules.
+        /// Creates the hardware modules of the I/O logical nodes of a list in the IED's configuration data:
+        /// each node whose logical node (the part after the logical device) a hardware module type of the
+        /// IED's type data names (logicalNode attribute) gets a module of that type, named after the node;
+        /// a module already there is kept.
         /// </summary>
         /// <param name="nso">IED node or a node under it</param>
         /// <param name="logicalNodes">Logical nodes, e.g. "LD0.XGGIO120"</param>
@@ -704,77 +700,60 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             CDS.CDSTypeDataDispatcher typeData = new CDS.CDSTypeDataDispatcher();
             typeData.InitializeTypeData(iedNso);
 
-            List<string> modules = new List<string>(GetStringList(iedNso, CDS_HARDWARE_MODULES_PROPERTY));
+            IIED ied = GetIEDData(iedNso);
+            List<string> present = new List<string>();
+            foreach (IHardwareModule module in ied.HardwareModules)
+                present.Add(module.Name);
             foreach (string logicalNode in logicalNodes)
             {
                 string lnName = logicalNode.Substring(logicalNode.LastIndexOf('.') + 1);
+                if (present.Contains(logicalNode))
+                    continue;
                 foreach (CDS.HardwareModuleType moduleType in typeData.HardwareModuleTypes.Values)
                 {
                     if (string.Compare(moduleType.LogicalNode, lnName, StringComparison.InvariantCultureIgnoreCase) != 0)
                         continue;
-                    string module = logicalNode + "=" + moduleType.InternalTypeName;
-                    if (!modules.Contains(module))
-                        modules.Add(module);
+                    ied.AddHardwareModule(logicalNode, moduleType.InternalTypeName);
+                    present.Add(logicalNode);
                     break;
                 }
             }
-            SetProperty(iedNso, CDS_HARDWARE_MODULES_PROPERTY, typeof(string[]), modules.ToArray());
         }
 
         /// <summary>
-        /// Stores the configuration data of the IED (logical nodes, hardware modules, ACT layout and the
-        /// LHMI display configuration of the configuration data server) into
-        /// &lt;PCMDataLocation&gt;/FIConPackImportedCID/&lt;object type&gt;/&lt;IED guid&gt;.cds.xml.
+        /// Stores the IED's configuration data through the configuration data server.
         /// </summary>
         /// <param name="nso">IED node or a node under it</param>
         public void StoreCDS(IPCMNavigatorStructureObject nso)
         {
             IPCMNavigatorStructureObject iedNso = GetIedNso(nso);
-            string directory = Path.Combine(Path.Combine(iedNso.Kernel.PCMDataLocation, "FIConPackImportedCID"), iedNso.PCMObjectType.Name);
-            Directory.CreateDirectory(directory);
-
-            XmlDocument doc = new XmlDocument();
-            XmlElement root = doc.CreateElement("ConfigurationData");
-            root.SetAttribute("ied", iedNso.Caption);
-            root.SetAttribute("guid", iedNso.GuidValue.ToString());
-            doc.AppendChild(root);
-            foreach (string logicalNode in GetStringList(iedNso, CDS_LOGICAL_NODES_PROPERTY))
-                root.AppendChild(doc.CreateElement("LogicalNode")).InnerText = logicalNode;
-            foreach (string module in GetStringList(iedNso, CDS_HARDWARE_MODULES_PROPERTY))
-                root.AppendChild(doc.CreateElement("HardwareModule")).InnerText = module;
-            string layout = GetStringProperty(iedNso, ACT_LAYOUT_PROPERTY);
-            if (layout != "")
-                root.AppendChild(doc.CreateElement("ACTLayout")).InnerText = layout;
-
-            IPCMConfigurationDataServer cds = iedNso.Kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
-            IIED ied = cds != null ? cds.GetRootIEDObject(iedNso) : null;
-            if (ied != null && ied.LHMIDisplay != null && !string.IsNullOrEmpty(ied.LHMIDisplay.Configuration))
-                root.AppendChild(doc.CreateElement("LHMIDisplay")).InnerText = ied.LHMIDisplay.Configuration;
-
-            doc.Save(Path.Combine(directory, iedNso.GuidValue.ToString() + ".cds.xml"));
+            GetConfigurationDataServer(iedNso).Store(GetIEDData(iedNso));
         }
 
         /// <summary>
-        /// Brings the function nodes under the IED in its structure in line with the logical nodes of its
-        /// configuration data (property CDSLogicalNodes): a node without function gets one (the object type
-        /// of the existing function nodes, else "Function", with the FunctionID property), a function whose
-        /// FunctionID the configuration data no longer has is removed. Nothing changes while the IED has
-        /// no configuration data.
+        /// Brings the function nodes under the IED in its structure in line with the functions of its
+        /// configuration data: a function without node gets one (the object type of the existing function
+        /// nodes, else "Function", with the FunctionID property), a function node whose FunctionID the
+        /// configuration data no longer has is removed. Nothing changes while the IED has no functions in
+        /// its configuration data.
         /// </summary>
         /// <param name="nso">IED node</param>
         /// <returns>true when the functions are in line with the configuration data</returns>
         public bool SynchronizeFunctions(IPCMNavigatorStructureObject nso)
         {
             IPCMNavigatorStructureObject iedNso = GetParentNso(nso, DataStructureObjectType.IED);
-            if (iedNso == null || !iedNso.Dso.HasProperty(CDS_LOGICAL_NODES_PROPERTY))
-                return iedNso != null;
+            if (iedNso == null)
+                return false;
+            List<string> logicalNodes = new List<string>();
+            foreach (IFunction function in GetIEDData(iedNso).Functions)
+                logicalNodes.Add(function.Name);
+            if (logicalNodes.Count == 0)
+                return true;
 
-            List<string> logicalNodes = new List<string>(GetStringList(iedNso, CDS_LOGICAL_NODES_PROPERTY));
             IPCMNavigatorStructure structure = iedNso.Kernel.Navigator.GetStructure(iedNso.StructureType);
             string functionTypeName = "Function";
             List<string> present = new List<string>();
             bool inLine = true;
-
             foreach (IPCMNavigatorStructureObject child in iedNso.GetAllNodesOnObject())
             {
                 if (child.Dso.DataStructureObjectType != DataStructureObjectType.Function)
@@ -900,19 +879,28 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
         }
 
         /// <summary>
-        /// Gets the ACT layout of the IED (property ACTLayout), empty when it has none.
+        /// Gets the configuration data server of the framework.
         /// </summary>
-        internal static string GetACTLayout(IPCMNavigatorStructureObject nso)
+        /// <exception cref="InvalidOperationException">The framework has none.</exception>
+        internal static IPCMConfigurationDataServer GetConfigurationDataServer(IPCMNavigatorStructureObject nso)
         {
-            return GetStringProperty(GetIedNso(nso), ACT_LAYOUT_PROPERTY);
+            IPCMConfigurationDataServer cds = nso.Kernel.GetServiceTool("ConfigurationDataServer") as IPCMConfigurationDataServer;
+            if (cds == null)
+                throw new InvalidOperationException("The framework has no configuration data server.");
+            return cds;
         }
 
         /// <summary>
-        /// Sets the ACT layout of the IED (property ACTLayout).
+        /// Gets the configuration data (instance data in the configuration data server) of the node's IED.
         /// </summary>
-        internal static void SetACTLayout(IPCMNavigatorStructureObject nso, string layout)
+        /// <exception cref="InvalidOperationException">The node belongs to no IED or there is no configuration data server.</exception>
+        internal static IIED GetIEDData(IPCMNavigatorStructureObject nso)
         {
-            SetProperty(GetIedNso(nso), ACT_LAYOUT_PROPERTY, typeof(string), layout);
+            IPCMNavigatorStructureObject iedNso = GetIedNso(nso);
+            IIED ied = GetConfigurationDataServer(iedNso).GetRootIEDObject(iedNso);
+            if (ied == null)
+                throw new InvalidOperationException("The configuration data server has no data of " + iedNso.Caption + ".");
+            return ied;
         }
 
         private static string GetFunctionId(IPCMNavigatorStructureObject function)
@@ -946,14 +934,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                     nodes.Add(name);
             }
             return nodes;
-        }
-
-        private static string[] GetStringList(IPCMNavigatorStructureObject nso, string name)
-        {
-            if (!nso.Dso.HasProperty(name))
-                return new string[0];
-            string[] list = nso.Dso.GetPropertyValue(name) as string[];
-            return list == null ? new string[0] : list;
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
     /// The "Set IED name" dialog: edits the IED's SCL technical key (its IED name in SCL files).
     /// ShowDialog answers OK when the new name was stored, Retry when the name is not a valid
     /// IEC 61850 IED name (the dialog tells why when it is shown again), Abort when storing failed
-    /// and Cancel when the user canceled.
+    /// (e.g. another IED of the structure has that name already) and Cancel when the user canceled.
     /// </summary>
     public class IEDNameSetter : Form
     {
@@ -126,6 +126,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
 
             try
             {
+                IPCMNavigatorStructureObject owner = FindIed(iedNso.Kernel.Navigator.GetStructure(iedNso.StructureType).GetRoot(), newName);
+                if (owner != null)
+                    throw new InvalidOperationException("The IED name " + newName + " is used by " + owner.Caption + ".");
                 if (!iedNso.Dso.HasProperty(TECHNICAL_KEY_PROPERTY))
                     iedNso.Dso.CreatePropertySpec(new PropertySpec(TECHNICAL_KEY_PROPERTY, typeof(string)));
                 iedNso.Dso.SetPropertyValue(TECHNICAL_KEY_PROPERTY, newName);
@@ -138,6 +141,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
                 new PCMToolMessage(Dyn_TigerObject.setIEDNameFailure + " " + ex.Message, Category.Error);
                 DialogResult = DialogResult.Abort;
             }
+        }
+
+        /// <summary>Finds another IED below nso whose SCL technical key is name (case-insensitive).</summary>
+        private IPCMNavigatorStructureObject FindIed(IPCMNavigatorStructureObject nso, string name)
+        {
+            if (nso.Dso != iedNso.Dso && nso.Dso.DataStructureObjectType == DataStructureObjectType.IED && nso.Dso.HasProperty(TECHNICAL_KEY_PROPERTY)
+                && string.Compare(Convert.ToString(nso.Dso.GetPropertyValue(TECHNICAL_KEY_PROPERTY)), name, StringComparison.InvariantCultureIgnoreCase) == 0)
+                return nso;
+            foreach (IPCMNavigatorStructureObject child in nso.GetAllNodesOnObject())
+            {
+                IPCMNavigatorStructureObject found = FindIed(child, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
     }
 }

@@ -207,6 +207,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     if (rm != null)
                     {//Read the XML Document object model.....     
                         DateTime dtDatastart = DateTime.Now;
+                        try
+                        {
                         while (reader.Read())
                         {
                             parameterLooperCount++;
@@ -297,6 +299,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                             }
 
+                        }
+                        }
+                        catch (System.Xml.XmlException ex)
+                        {
+                            new PCMToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, Category.FAIL);
+                            reader.Close();
+                            return null;
                         }
                         rm = null; //To dereference the resourcereader.
 

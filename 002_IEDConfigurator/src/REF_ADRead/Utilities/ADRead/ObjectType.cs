@@ -199,6 +199,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 if (rm == null) return null;
                 DateTime dtParam = DateTime.Now;
                 
+                try
+                {
                 while (tr.Read())
                 {
                     parameterLooperCount++;
@@ -368,6 +370,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         }
                         
                     }
+                }
+                }
+                catch (XmlException ex)
+                {
+                    new ToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, LogCategory.Error);
+                    tr.Close();
+                    return null;
                 }
                 rm = null;
 

@@ -262,6 +262,7 @@ PCMI.Tools.SMTInterfaces.SMTCapability.IPCMSMTCapabilityBroker
 			if (cds != null)
 			{
 				cds.CDSResyncControlsEvent -= new PCMI.CDSInterfaces.CDSResyncControlsEventHandler(Tiger_CDSResyncControlsEvent);
+				cds.CDSResyncControlsEvent -= new PCMI.CDSInterfaces.CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
 			}
 		}
 
