@@ -11,10 +11,11 @@
 //                                 the AD documents and work folders are numbered (the same number is the
 //                                 same loaded document); after each step the work folders still there
 //                                 are printed
-//   resync <tool name> <node> [closed]
+//   resync <tool name> <node> [<function> ...] [closed]
 //                                 opens the project (ProjectOpen hook and OpenProjectPost event), closes it
-//                                 again when "closed" is given, then raises CDSResyncControlsEvent from the
-//                                 tool for the node and prints the node before and after
+//                                 again when "closed" is given; the tool adds the functions given to the
+//                                 node's configuration data (CDS), then the CDS raises CDSResyncControlsEvent
+//                                 from the tool for the node; prints the node before and after
 
 using System;
 using System.Collections.Generic;
@@ -25,6 +26,7 @@ using System.Xml;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Implementations;
 
 namespace ExampleHost
@@ -96,29 +98,36 @@ namespace ExampleHost
         {
             IPCMNavigatorStructureObject nso = Node(args[1]);
             ProjectDataServer pds = (ProjectDataServer)kernel.ProjectDataServer;
+            IPCMConfigurationDataServer cds = (IPCMConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer");
             ((IPCMProjectHooks)objectType).ProjectOpen("localhost", pds.ProjectName, "", HookPhase.DEFAULT);
             pds.RaiseOpenProjectPost();
             Console.WriteLine("project opened");
-            if (args.Length > 2 && args[2] == "closed")
+            if (args.Contains("closed"))
             {
                 ((IPCMProjectHooks)objectType).ProjectClose("localhost", pds.ProjectName, "", HookPhase.DEFAULT);
                 pds.RaiseCloseProjectPost();
                 Console.WriteLine("project closed");
             }
+            foreach (string function in args.Skip(2).Where(arg => arg != "closed"))
+            {
+                cds.GetRootIEDObject(nso).AddFunction(function);
+                Console.WriteLine(args[0] + " adds " + function + " to the configuration data of " + nso.Caption);
+            }
             Console.WriteLine("before:");
-            PrintResyncState(nso);
-            ((PCMConfigurationDataServer)kernel.GetServiceTool("ConfigurationDataServer")).RaiseCDSResyncControls(new PCMTool(args[0]), nso.GuidValue);
+            PrintResyncState(nso, cds);
+            ((PCMConfigurationDataServer)cds).RaiseCDSResyncControls(new PCMTool(args[0]), nso.GuidValue);
             Console.WriteLine("after CDSResyncControlsEvent from " + args[0] + ":");
-            PrintResyncState(nso);
+            PrintResyncState(nso, cds);
         }
 
-        /// <summary>The node's children (functions) and its property SCLTypeDataTable.UsedLogicalSignals.</summary>
-        private static void PrintResyncState(IPCMNavigatorStructureObject nso)
+        /// <summary>The node's children (functions), the functions of its configuration data and its property SCLTypeDataTable.UsedLogicalSignals.</summary>
+        private static void PrintResyncState(IPCMNavigatorStructureObject nso, IPCMConfigurationDataServer cds)
         {
             Console.WriteLine("  " + nso.Caption + " [" + nso.PCMObjectType.Name + "]");
             foreach (IPCMNavigatorStructureObject child in nso.GetAllNodesOnObject())
                 Console.WriteLine("    " + child.Caption + " [" + child.PCMObjectType.Name + "]"
                     + (child.Dso.HasProperty("FunctionID") ? " FunctionID = " + child.Dso.GetPropertyValue("FunctionID") : ""));
+            Console.WriteLine("  configuration data: " + string.Join(", ", cds.GetRootIEDObject(nso).Functions.Select(function => function.Name)));
             if (nso.Dso.HasProperty("UsedLogicalSignals", "SCLTypeDataTable"))
                 Console.WriteLine("  SCLTypeDataTable.UsedLogicalSignals = " + nso.Dso.GetPropertyValue("UsedLogicalSignals", "SCLTypeDataTable"));
             else

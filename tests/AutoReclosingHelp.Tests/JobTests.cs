@@ -220,13 +220,13 @@ namespace AutoReclosingHelp.Tests
                     Ui.Answer(() => m.Call("saveSample_Click", m, EventArgs.Empty), Ui.Press("OK", name));
                 var log = Ui.Answer(() => m.Item("&File", "&Delete samples...").PerformClick(), Ui.Press("Delete", null, "a", "b"), Ui.Press("Yes"));
                 Assert.StartsWith("Delete samples\n", log[0]);
-                Assert.Contains("'a'\n'b'", log[1]);
-                Assert.DoesNotContain("'c'", log[1]);
+                Assert.Equal(new[] { "'a'", "'b'" }, log[1].Split('\n').Where(l => l.StartsWith("'")).OrderBy(l => l));
                 Assert.Equal(new[] { "c" }, Directory.GetFiles(samples).Select(Path.GetFileName));
                 var dropDown = m.F<ToolStripDropDownButton>("openSamplesDropDownButton");
                 Assert.Equal(new[] { "c" }, dropDown.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
                 Assert.Single(m.Item("&File", "&Open sample").MenuItems);
 
+                dropDown.ShowDropDown();
                 var confirm = Ui.Answer(() => Ui.Menu(m.F<ContextMenu>("deleteSampleContextMenu"),
                     () => dropDown.DropDownItems[0].Call("OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0))), Ui.Press("Yes")).Single();
                 Assert.Contains("Are you sure you want to delete the sample 'c'?", confirm);
@@ -238,21 +238,11 @@ namespace AutoReclosingHelp.Tests
         }
 
         [Fact]
-        public void J10_PrintPreviewAndPrintSeveralPages()
+        public void J10_PrintAndPrintPreviewSeveralPages()
         {
             using (var m = Ui.Open())
             {
                 m.F<TextBox>("commentTextBox").Text = string.Join("\n", Enumerable.Range(1, 150).Select(i => "Comment line " + i));
-                PrintPreviewControl preview = null;
-                var title = Ui.Answer(() => m.Item("&File", "Print pre&view...").PerformClick(), f =>
-                {
-                    preview = Ui.All(f).OfType<PrintPreviewControl>().Single();
-                    Ui.Pump(() => preview.F<PreviewPageInfo[]>("page_infos") != null, 10000);
-                    f.Close();
-                }).Single();
-                Assert.DoesNotContain("could not be shown", title);
-                Assert.InRange(preview.F<PreviewPageInfo[]>("page_infos").Length, 3, 20);
-
                 var pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
                 var before = Directory.Exists(pdfs) ? Directory.GetFiles(pdfs) : new string[0];
                 var dialog = Ui.Answer(() => m.F<ToolStripButton>("printButton").PerformClick(), Ui.Press("OK")).Single();
@@ -266,6 +256,17 @@ namespace AutoReclosingHelp.Tests
                     return match.Success && (pages = int.Parse(match.Groups[1].Value)) > 0;
                 }, 60000);
                 Assert.InRange(pages, 3, 20);
+                foreach (var pdf in Directory.GetFiles(pdfs, "*.pdf").Except(before)) File.Delete(pdf);
+
+                int previewPages = 0;
+                var title = Ui.Answer(() => m.Item("&File", "Print pre&view...").PerformClick(), f =>
+                {
+                    var preview = ((PrintPreviewDialog)f).PrintPreviewControl;
+                    Ui.Pump(() => (previewPages = preview.F<PreviewPageInfo[]>("page_infos")?.Length ?? 0) > 0, 10000);
+                    f.Close();
+                }).Single();
+                Assert.DoesNotContain("could not be shown", title);
+                Assert.InRange(previewPages, 3, 20);
             }
         }
 
@@ -310,21 +311,12 @@ namespace AutoReclosingHelp.Tests
         public void J13_DarrecDocumentEnabledForExistingFileAndOpened()
         {
             var bin = Ui.Dir();
-            var record = Path.Combine(bin, "opened");
             var doc = Path.Combine(bin, "DARREC manual.pdf");
+            var reader = Path.Combine(bin, "AcroRd32.exe"); // stands in for Acrobat Reader: writes down its arguments
+            var opened = Path.Combine(bin, "opened");
             File.WriteAllText(doc, "%PDF-1.4");
-            void Fake(string name)
-            {
-                File.WriteAllText(Path.Combine(bin, name), "#!/bin/sh\necho \"$@\" > '" + record + "'\n");
-                Ui.Run("chmod", "+x \"" + Path.Combine(bin, name) + "\"");
-            }
-            string Opened()
-            {
-                Ui.Pump(() => File.Exists(record) && new FileInfo(record).Length > 0, 10000);
-                var args = File.ReadAllText(record).Trim();
-                File.Delete(record);
-                return args;
-            }
+            File.WriteAllText(reader, "#!/bin/sh\necho \"$@\" > '" + opened + "'\n");
+            Ui.Run("chmod", "+x \"" + reader + "\"");
             Environment.SetEnvironmentVariable("PCMDATADIR", Ui.Dir());
             using (var none = new MainForm(null)) Assert.False(none.Item("&Help", "&DARREC document").Enabled);
             using (var missing = new MainForm(new[] { doc + ".missing", "7" })) Assert.False(missing.Item("&Help", "&DARREC document").Enabled);
@@ -336,13 +328,12 @@ namespace AutoReclosingHelp.Tests
                 {
                     var item = m.Item("&Help", "&DARREC document");
                     Assert.True(item.Enabled);
-                    Fake("AcroRd32.exe");
-                    item.PerformClick();
-                    Assert.Equal("/A page=12 " + doc, Opened());
-                    File.Delete(Path.Combine(bin, "AcroRd32.exe"));
-                    Fake("xdg-open"); // without Acrobat Reader the file itself is opened
-                    item.PerformClick();
-                    Assert.Equal(doc, Opened());
+                    Assert.Empty(Ui.Answer(item.PerformClick));
+                    Ui.Pump(() => File.Exists(opened) && new FileInfo(opened).Length > 0, 10000);
+                    Assert.Equal("/A page=12 " + doc, File.ReadAllText(opened).Trim());
+                    File.Delete(reader); // nothing here opens a PDF by itself
+                    var error = Ui.Answer(item.PerformClick, Ui.Press("OK")).Single();
+                    Assert.StartsWith("Error\nThe DARREC document could not be opened.", error);
                 }
             }
             finally { Environment.SetEnvironmentVariable("PATH", path); }

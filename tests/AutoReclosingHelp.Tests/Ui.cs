@@ -12,52 +12,47 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace AutoReclosingHelp.Tests
 {
-    /// Drives MainForm as a user would: its private fields and handlers by reflection, its modal dialogs answered on a timer.
+    /// Drives MainForm as a user would: private fields and handlers by reflection, modal dialogs answered on a timer.
     static class Ui
     {
-        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "AutoReclosingHelp.Tests-" + Process.GetCurrentProcess().Id);
 
-        public static T F<T>(this object o, string name)
+        static Ui()
         {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, Any);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
+            EventHandler clean = (s, e) => { try { Directory.Delete(Root, true); } catch (IOException) { } };
+            AppDomain.CurrentDomain.DomainUnload += clean;
+            AppDomain.CurrentDomain.ProcessExit += clean;
         }
+
+        public static T F<T>(this object o, string name) =>
+            (T)Types(o).Select(t => t.GetField(name, Any)).First(f => f != null).GetValue(o);
 
         public static object Call(this object o, string name, params object[] args)
         {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var m = t.GetMethods(Any).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
-                if (m == null) continue;
-                try { return m.Invoke(o, args); }
-                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-            }
-            throw new MissingMethodException(name);
+            var m = Types(o).SelectMany(t => t.GetMethods(Any)).First(x => x.Name == name && x.GetParameters().Length == args.Length);
+            try { return m.Invoke(o, args); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
         }
 
-        public static string Dir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "arh-" + Guid.NewGuid().ToString("N"))).FullName;
+        static IEnumerable<Type> Types(object o) { for (var t = o.GetType(); t != null; t = t.BaseType) yield return t; }
 
-        public static string AppDir(string dir) => Path.Combine(dir, "AutoReclosing Help");
+        /// A fresh folder, removed when the tests end.
+        public static string Dir() => Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
 
-        /// A MainForm on a fresh (or the given) PCMDATADIR, shown, with its about dialog answered.
+        public static string AppDir(string dir, string sub) => Path.Combine(dir, "AutoReclosing Help", sub);
+
+        /// A MainForm on a fresh (or the given) PCMDATADIR, shown, its about dialog answered.
         public static MainForm Open(string dir = null, params string[] args)
         {
             Environment.SetEnvironmentVariable("PCMDATADIR", dir ?? Dir());
             var m = new MainForm(args);
-            Answer(() => m.Show(), Press("OK"));
+            Answer(m.Show, Press("OK"));
             return m;
         }
 
-        public static MenuItem Item(this MainForm m, params string[] path)
-        {
-            Menu menu = m.Menu;
-            foreach (var text in path) menu = menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == text);
-            return (MenuItem)menu;
-        }
+        public static MenuItem Item(this MainForm m, params string[] path) =>
+            (MenuItem)path.Aggregate((Menu)m.Menu, (menu, text) => menu.MenuItems.Cast<MenuItem>().Single(i => i.Text == text));
 
         public static void Pump(Func<bool> done, int ms = 20000)
         {
@@ -65,9 +60,9 @@ namespace AutoReclosingHelp.Tests
             while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
         }
 
-        public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
-        /// Runs the action; each form it opens is recorded (its text, message and controls' texts) and given the next answer.
+        /// Runs the action; each form it opens is recorded (title, message, texts of its controls) and given the next answer.
         public static List<string> Answer(Action action, params Action<Form>[] answers)
         {
             var known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
@@ -76,13 +71,13 @@ namespace AutoReclosingHelp.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && known.Add(f)).ToList())
+                foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !(f is MainForm) && known.Add(f)).ToList())
                 {
                     var msg = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
                     log.Add(string.Join("\n", new[] { f.Text, msg }.Concat(All(f).Select(c => c.Text))));
-                    var answer = n < answers.Length ? answers[n] : (Action<Form>)(x => { log.Add("UNEXPECTED"); x.Close(); });
+                    var answer = n < answers.Length ? answers[n] : x => { log.Add("UNEXPECTED"); x.Close(); };
                     n++;
-                    f.BeginInvoke(new Action(() => answer(f)));
+                    f.BeginInvoke(new Action(() => { try { answer(f); } catch (Exception x) { log.Add("ERROR " + x); f.Close(); } }));
                 }
             };
             timer.Start();
@@ -91,7 +86,7 @@ namespace AutoReclosingHelp.Tests
             return log;
         }
 
-        /// An answer: writes text into the first text box, ticks list items, clicks the button (or closes the form).
+        /// An answer: writes the text into the first text box, ticks list items, clicks the button (or closes the form).
         public static Action<Form> Press(string button, string text = null, params string[] tick) => f =>
         {
             var controls = All(f).ToList();
@@ -102,13 +97,19 @@ namespace AutoReclosingHelp.Tests
             if (b != null) b.PerformClick(); else f.Close();
         };
 
-        /// Shows a context menu (show blocks in Mono's menu loop) and clicks its item.
+        /// Shows a context menu (Mono runs a menu loop in Show) and clicks its item. Mono's timers tick in that loop only
+        /// under an ApplicationContext, which Application.Run gives the program; here one is given for the while.
         public static void Menu(ContextMenu menu, Action show)
         {
+            var thread = typeof(Application).GetNestedType("MWFThread", BindingFlags.NonPublic);
+            var current = thread.GetProperty("Current", Any).GetValue(null);
+            var context = thread.GetProperty("Context", Any);
+            var old = context.GetValue(current);
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { timer.Dispose(); menu.F<object>("tracker").Call("Deactivate"); menu.MenuItems[0].PerformClick(); };
+            context.SetValue(current, new ApplicationContext());
             timer.Start();
-            show();
+            try { show(); } finally { context.SetValue(current, old); }
         }
 
         /// Right-clicks a signal column header, picks "Add comment" and answers the comment dialog.
@@ -130,7 +131,7 @@ namespace AutoReclosingHelp.Tests
             c.CurrentCell = null;
         }
 
-        /// Clicks a check box of the initiation/blocking settings chart (rows 0-6 init, 7-13 block) and leaves the cell.
+        /// Clicks a check box of the signals chart (rows 0-6 initiate, 7-13 block CBB1-7) and leaves the cell.
         public static void Tick(this MainForm m, int row, int signal)
         {
             var c = m.Grid("initSettingsChart");
@@ -143,11 +144,14 @@ namespace AutoReclosingHelp.Tests
 
         public static CheckBox[] Buttons(this MainForm m) => m.F<CheckBox[]>("simulationInitButtons");
 
-        /// The chart cell texts, row by row ("|" between shots).
+        /// The chart's cell texts, a row a string, "|" between the shots.
         public static string[] Cells(this MainForm m, string chart) =>
             m.Grid(chart).Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray();
 
-        /// The green "CB open" segments the simulation graph paints: one per shot, one for the final trip.
+        public static bool[] Marked(this MainForm m, string chart) =>
+            m.Grid(chart).Rows.Cast<DataGridViewRow>().Select(r => r.DefaultCellStyle.BackColor == Color.LightGreen).ToArray();
+
+        /// The green "CB open" segments the simulation graph paints: one a shot, one for the final trip.
         public static int Drawn(this MainForm m)
         {
             var p = m.F<Panel>("simulationGraphPanel");
@@ -159,9 +163,7 @@ namespace AutoReclosingHelp.Tests
                 for (int x = (int)p.F<SizeF>("stringSize").Width + 1; x < b.Width; x++)
                 {
                     var c = b.GetPixel(x, y);
-                    bool green = c.G > 100 && c.R < 60 && c.B < 60;
-                    if (green && !on) runs++;
-                    on = green;
+                    if (c.G > 100 && c.R < 60 && c.B < 60) { runs += on ? 0 : 1; on = true; } else on = false;
                 }
                 return runs;
             }
@@ -169,10 +171,8 @@ namespace AutoReclosingHelp.Tests
 
         public static string Run(string file, string args)
         {
-            var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
-            var output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return output;
+            using (var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+                return p.StandardOutput.ReadToEnd();
         }
     }
 }

@@ -1,16 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger;
 using DRAVEVIO.PCM.ObjectTypes.FI.Tiger.SCL;
 using DRAVEVIO.PCM.PCMInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
-using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.Implementations;
 using Xunit;
-using CPU = DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities.ConPackUtilities;
 
 namespace IEDConfigurator.Tests
 {
@@ -100,14 +96,12 @@ namespace IEDConfigurator.Tests
             using (Host host = NewHost())
             {
                 IPCMNavigatorStructureObject ied = Resync(host, "ACT");
-                IIED data = ((IPCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).GetRootIEDObject(ied);
-                Assert.Equal(data.Functions.Select(function => function.Name), FunctionIds(ied));
-                Assert.Contains("XCBR1", FunctionIds(ied));
+                Assert.Equal(new[] { "PHLPTOC1", "CSWI1", "XCBR1" }, FunctionIds(ied));
                 Assert.False(ied.Dso.HasProperty("UsedLogicalSignals", "SCLTypeDataTable"));
             }
         }
 
-        /// <summary>Opens (and closes) the project as the framework does, puts CSWI1 and XCBR1 into the IED's configuration data and raises the resync from the tool.</summary>
+        /// <summary>Opens (and closes) the project as the framework does, the tool puts CSWI1 and XCBR1 into the IED's configuration data and the CDS raises the resync.</summary>
         private static IPCMNavigatorStructureObject Resync(Host host, string tool, bool close = false)
         {
             IPCMNavigatorStructureObject ied = host.Node("IED1");
@@ -119,8 +113,10 @@ namespace IEDConfigurator.Tests
                 ((IPCMProjectHooks)host.Tiger).ProjectClose("localhost", "Test", "", HookPhase.DEFAULT);
                 pds.RaiseCloseProjectPost();
             }
-            Assert.True(new CPU().PopulateCDSWithPreConfiguration(ied, new List<string> { "CSWI1", "XCBR1" }, "REF615", null, null, false, false));
-            ((PCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer")).RaiseCDSResyncControls(new PCMTool(tool), ied.GuidValue);
+            PCMConfigurationDataServer cds = (PCMConfigurationDataServer)host.Kernel.GetServiceTool("ConfigurationDataServer");
+            cds.GetRootIEDObject(ied).AddFunction("CSWI1");
+            cds.GetRootIEDObject(ied).AddFunction("XCBR1");
+            cds.RaiseCDSResyncControls(new PCMTool(tool), ied.GuidValue);
             return ied;
         }
 

@@ -265,18 +265,20 @@ namespace IEDConfigurator.Tests
                 timer.Tick += delegate
                 {
                     Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !answered.Contains(f));
-                    if (form == null)
+                    string[] answer = (queue.Count > 0 ? queue.Peek() : "Close").Split(new[] { ':' }, 2);
+                    List<Control> controls = form == null ? null : All(form).ToList();
+                    Button button = form == null ? null : controls.OfType<Button>().FirstOrDefault(b => b.Visible && b.Text.Replace("&", "") == answer[0]);
+                    if (form == null || button != null && !button.CanSelect) // not shown yet
                         return;
                     answered.Add(form);
-                    List<Control> controls = All(form).ToList();
+                    if (queue.Count > 0)
+                        queue.Dequeue();
                     FileDialog dialog = Field(form, "owner") as FileDialog;
                     seen.Add(dialog != null ? dialog.Title + ": " + dialog.FileName : form.Text + ": " + Field(form, "msgbox_text")
                         + string.Concat(controls.OfType<TextBoxBase>().Select(t => t.Text))
                         + (controls.OfType<PictureBox>().Any() ? "pictures" + string.Concat(controls.OfType<PictureBox>().Select(p => p.Image == null ? " none" : " " + p.Image.Width + "x" + p.Image.Height)) : ""));
-                    string[] answer = (queue.Count > 0 ? queue.Dequeue() : "Close").Split(new[] { ':' }, 2);
                     if (answer.Length > 1)
                         ((ComboBox)Field(dialog, "fileNameComboBox")).Text = answer[1];
-                    Button button = controls.OfType<Button>().FirstOrDefault(b => b.Visible && b.Text.Replace("&", "") == answer[0]);
                     if (button != null)
                         button.PerformClick();
                     else
