@@ -13,8 +13,10 @@
 //   open | close                            opens / closes the project (ProjectOpen hooks and events)
 //   verbs <node> | click <node> <verb caption> | docs <node>
 //   import <node> [<file>]                  imports an SCL file as the configuration wizard does
-//   brokers <node>                          calls every dispatcher and type-data getter for the node
-//   resync <tool name> <node>               the configuration data server's CDSResyncControlsEvent
+//   properties, attributes, session, typedata   CommandsIdentity.cs (object type, properties, project life)
+//   parameters, lns, menu, cultures, choose     CommandsParameters.cs (AD parameters, menus, texts)
+//   clicks                                      CommandsDebug.cs (several debug verbs in one run)
+//   brokers, scl, resync                        CommandsBrokers.cs (dispatchers, SCL type data, CDS resync)
 // Every command prints the properties of the nodes it touched afterwards ("node <caption>").
 // The windows the plug-in opens can be answered by the run itself: EXAMPLEHOST_ANSWERS, see CommandsVerbs.cs.
 
