@@ -20,6 +20,7 @@ namespace AutoReclosingHelp
         private string[] rowHeaderTooltips;
         private int[] shotNumbers;
         private ShotNumberValueChanged shotNumberValueChangedHandler;
+        private bool settingShotNumbers; // The cell values are set by the program, not by the user.
 
         private int rowHeaderWidth;
         private int columnWidth;
@@ -122,6 +123,8 @@ namespace AutoReclosingHelp
             }
 
             CancelEdit(); // Mono begins editing the first cell on Rows.Add and would commit an empty value.
+            // Mono raises no CurrentCellDirtyStateChanged for a combo box: its value arrives on commit.
+            CellValueChanged += new DataGridViewCellEventHandler(SVBuildingBlocksSettingsChart_CellValueChanged);
             shotNumbers = new int[7];
 
             setRowHeaderTooltips();
@@ -161,6 +164,7 @@ namespace AutoReclosingHelp
         {
             this.shotNumbers = shotNumbers;
 
+            settingShotNumbers = true;
             for (int i = 0; i < shotNumbers.Length; i++)
             {
                 if (shotNumbers[i] == 0)
@@ -172,16 +176,19 @@ namespace AutoReclosingHelp
                     Rows[i].Cells[0].Value = "" + shotNumbers[i];
                 }
             }
+            settingShotNumbers = false;
 
             Invalidate();
         }
 
         public void clear()
         {
+            settingShotNumbers = true;
             for (int i = 0; i < Rows.Count; i++)
             {
                 Rows[i].Cells[0].Value = "0 " + resourceManager.GetString("notInUse");
             }
+            settingShotNumbers = false;
         }
 
         private void setRowHeaderWidth()
@@ -245,6 +252,14 @@ namespace AutoReclosingHelp
                 shotNumberValueChangedHandler(this);
 
                 CurrentCell = null;
+            }
+        }
+
+        private void SVBuildingBlocksSettingsChart_CellValueChanged(Object sender, DataGridViewCellEventArgs e)
+        {
+            if (!settingShotNumbers)
+            {
+                shotNumberValueChangedHandler(this);
             }
         }
 

@@ -308,7 +308,7 @@ namespace AutoReclosingHelp
             allowShotJumpCheckBox = new CheckBox();
             allowShotJumpCheckBox.Text = resourceManager.GetString("allowShotJump");
             allowShotJumpCheckBox.Width = buildingBlocksSettingsChart.ColumnWidthSum;
-            allowShotJumpCheckBox.Location = new Point(10, buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + 10);
+            allowShotJumpCheckBox.Location = new Point(10, toolBar.Height + buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + 10);
             allowShotJumpCheckBox.Height = 2 * allowShotJumpCheckBox.Height;
             allowShotJumpCheckBox.TextAlign = ContentAlignment.MiddleLeft;
             allowShotJumpCheckBox.Checked = true;
@@ -501,7 +501,7 @@ namespace AutoReclosingHelp
             blockingChart.BringToFront();
 
             // Simulation tab.
-            simulationTab.Location = new Point(MARGIN_WIDTH, initSettingsLabel.Height + initSettingsChart.Height + MARGIN_HEIGHT / 5);
+            simulationTab.Location = new Point(MARGIN_WIDTH, toolBar.Height + initSettingsLabel.Height + initSettingsChart.Height + MARGIN_HEIGHT / 5);
             if (simulationGraphPanel.Height > initiationChartLabel.Height + initiationChart.Height)
             {
                 simulationTab.Height = MARGIN_HEIGHT + simulationGraphPanel.Height;
@@ -1163,6 +1163,7 @@ namespace AutoReclosingHelp
                 }
                 printDocument.DocumentName = resourceManager.GetString("title");
                 printDocument.PrinterSettings = printDialog.PrinterSettings;
+                printDocument.PrintController = new StandardPrintController(); // Mono's print preview leaves its own controller behind.
                 printDocument.Print();
             }
             catch
