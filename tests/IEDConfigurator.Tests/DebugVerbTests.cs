@@ -239,14 +239,16 @@ namespace IEDConfigurator.Tests
 
         private static bool Listening(int port)
         {
-            try
+            using (TcpClient client = new TcpClient())
             {
-                using (new TcpClient("127.0.0.1", port))
-                    return true;
-            }
-            catch (SocketException)
-            {
-                return false;
+                try
+                {
+                    return client.ConnectAsync("127.0.0.1", port).Wait(1000) && client.Connected;
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
             }
         }
 
