@@ -129,6 +129,8 @@ namespace AutoReclosingHelp
                 new EventHandler(InitBlockSettingsChart_CurrentCellDirtyStateChanged);
             CellValueChanged +=
                 new DataGridViewCellEventHandler(InitBlockSettingsChart_CellValueChanged);
+            // Mono never marks a check box cell dirty: the tick is committed when it is clicked.
+            CellContentClick += delegate { CommitEdit(DataGridViewDataErrorContexts.Commit); };
             ColumnHeaderMouseClick +=
                 new DataGridViewCellMouseEventHandler(InitBlockSettingsChart_ColumnHeaderMouseClick);
             LostFocus += new EventHandler(InitBlockSettingsChart_LostFocus);
@@ -440,6 +442,7 @@ namespace AutoReclosingHelp
             {
                 Columns[columnIndex].HeaderText = caption;
             }
+            Invalidate(); // Mono does not repaint the header when its text changes.
 
             if (columnHeaderTextChangedHandler != null)
             {

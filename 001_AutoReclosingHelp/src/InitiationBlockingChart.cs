@@ -31,6 +31,14 @@ namespace AutoReclosingHelp
             set
             {
                 rowCaptions = value;
+                // The row captions get the room they take, as at start; the chart keeps its width.
+                int width = RowHeadersWidth + NUMBER_OF_SHOTS * columnWidth;
+                setRowHeaderWidth(width);
+                columnWidth = (width - rowHeaderWidth) / NUMBER_OF_SHOTS;
+                foreach (DataGridViewColumn shotColumn in Columns)
+                {
+                    shotColumn.Width = columnWidth;
+                }
                 Invalidate();
             }
         }

@@ -124,22 +124,22 @@ static class Ui
 
     public static DataGridView Grid(this MainForm m, string name) => m.F<DataGridView>(name);
 
-    /// Picks a shot number in a building block's combo box and leaves the cell.
+    /// Picks a shot number in a building block's combo box as a user does; the cell stays current.
     public static void SetShot(this MainForm m, int cbb, int shot)
     {
         var c = m.Grid("buildingBlocksSettingsChart");
         c.CurrentCell = c.Rows[cbb].Cells[0];
-        ((ComboBox)c.EditingControl).SelectedIndex = shot;
-        c.CurrentCell = null;
+        var box = (ComboBox)c.EditingControl;
+        box.SelectedIndex = shot;
+        box.Call("OnSelectionChangeCommitted", EventArgs.Empty);
     }
 
-    /// Clicks a check box of the signals chart (rows 0-6 initiate, 7-13 block CBB1-7) and leaves the cell.
+    /// Clicks a check box of the signals chart (rows 0-6 initiate, 7-13 block CBB1-7); the cell stays current.
     public static void Tick(this MainForm m, int row, int signal)
     {
         var c = m.Grid("initSettingsChart");
         c.CurrentCell = c.Rows[row].Cells[signal + 1];
-        c.CurrentCell.Call("OnContentClick", new DataGridViewCellEventArgs(signal + 1, row));
-        c.CurrentCell = c.Rows[row].Cells[0];
+        c.Call("OnCellContentClick", new DataGridViewCellEventArgs(signal + 1, row));
     }
 
     public static void Hit(this Control c) => c.Call("OnClick", EventArgs.Empty);

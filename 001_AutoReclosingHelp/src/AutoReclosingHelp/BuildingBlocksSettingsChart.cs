@@ -125,6 +125,12 @@ namespace AutoReclosingHelp
             CancelEdit(); // Mono begins editing the first cell on Rows.Add and would commit an empty value.
             // Mono raises no CurrentCellDirtyStateChanged for a combo box: its value arrives on commit.
             CellValueChanged += new DataGridViewCellEventHandler(SVBuildingBlocksSettingsChart_CellValueChanged);
+            // Mono commits the chosen shot number only when the cell is left: commit it when it is chosen.
+            EditingControlShowing += delegate(Object sender, DataGridViewEditingControlShowingEventArgs e)
+            {
+                ((ComboBox)e.Control).SelectionChangeCommitted -= SVBuildingBlocksSettingsChart_SelectionChangeCommitted;
+                ((ComboBox)e.Control).SelectionChangeCommitted += SVBuildingBlocksSettingsChart_SelectionChangeCommitted;
+            };
             shotNumbers = new int[7];
 
             setRowHeaderTooltips();
@@ -261,6 +267,11 @@ namespace AutoReclosingHelp
             {
                 shotNumberValueChangedHandler(this);
             }
+        }
+
+        private void SVBuildingBlocksSettingsChart_SelectionChangeCommitted(Object sender, EventArgs e)
+        {
+            CommitEdit(DataGridViewDataErrorContexts.Commit);
         }
 
         private void BuildingBlocksSettingsChart_RowPostPaint(Object sender, DataGridViewRowPostPaintEventArgs e)

@@ -501,7 +501,7 @@ namespace AutoReclosingHelp
             blockingChart.BringToFront();
 
             // Simulation tab.
-            simulationTab.Location = new Point(MARGIN_WIDTH, toolBar.Height + initSettingsLabel.Height + initSettingsChart.Height + MARGIN_HEIGHT / 5);
+            simulationTab.Location = new Point(MARGIN_WIDTH, initSettingsChart.Bottom + MARGIN_HEIGHT / 5);
             if (simulationGraphPanel.Height > initiationChartLabel.Height + initiationChart.Height)
             {
                 simulationTab.Height = MARGIN_HEIGHT + simulationGraphPanel.Height;
@@ -510,6 +510,8 @@ namespace AutoReclosingHelp
             {
                 simulationTab.Height = MARGIN_HEIGHT + initiationChartLabel.Height + initiationChart.Height;
             }
+            simulationTab.CreateControl(); // Mono lays out the tab strip with the handle
+            simulationTab.Height += simulationTab.Height - simulationTab.DisplayRectangle.Height; // the tab strip and the borders
             Controls.Add(simulationTab);
             simulationTab.BringToFront();
         }
