@@ -100,6 +100,7 @@ public class JobTests
     {
         const string header = "INIT_2 Breaker failure";
         var dir = Ui.Dir();
+        int width;
         using (var m = Ui.Open(dir))
         {
             var dialog = m.Comment(2, Ui.Press("OK", "Breaker failure"));
@@ -108,10 +109,11 @@ public class JobTests
             Assert.Equal(header, m.Buttons()[1].Text);
             Assert.Equal(header, m.F<object>("initiationChart").F<string[]>("rowCaptions")[1]);
             Assert.Equal(header, m.F<object>("blockingChart").F<string[]>("rowCaptions")[1]);
+            width = m.Grid("initiationChart").RowHeadersWidth;
             m.Item("&File", "E&xit").PerformClick();
         }
-        using (var m = Ui.Open(dir))
-            Assert.Equal((header, header), (m.Grid("initSettingsChart").Columns[2].HeaderText, m.Buttons()[1].Text));
+        using (var m = Ui.Open(dir)) // the row captions get the room they have at start
+            Assert.Equal((header, header, width), (m.Grid("initSettingsChart").Columns[2].HeaderText, m.Buttons()[1].Text, m.Grid("initiationChart").RowHeadersWidth));
     }
 
     [Fact]
@@ -203,14 +205,23 @@ public class JobTests
         var before = Directory.GetFiles(Directory.CreateDirectory(pdfs).FullName);
         Assert.StartsWith("Print\n", Ui.Answer(m.F<ToolStripButton>("printButton").PerformClick, Ui.Press("OK")).Single());
         int pages = 0;
+        string pdf = null;
         Ui.Pump(() =>
         {
-            var pdf = Directory.GetFiles(pdfs, "*.pdf").Except(before).FirstOrDefault();
+            pdf = Directory.GetFiles(pdfs, "*.pdf").Except(before).FirstOrDefault();
             var match = Regex.Match(pdf == null ? "" : Ui.Run("pdfinfo", "\"" + pdf + "\""), @"Pages:\s+(\d+)");
             return match.Success && (pages = int.Parse(match.Groups[1].Value)) > 0;
         }, 60000);
-        try { Assert.InRange(pages, 3, 20); }
-        finally { foreach (var pdf in Directory.GetFiles(pdfs, "*.pdf").Except(before)) File.Delete(pdf); }
+        try
+        {
+            Assert.InRange(pages, 3, 20);
+            var text = Ui.Run("pdftotext", "-layout \"" + pdf + "\" -"); // what the printed pages hold, as preview shows it
+            foreach (var shown in new[] { "AR sequence", "Shot number", "CBB1", "INIT_6", "Blk signals CBB7", "Initiation chart", "Comment line 150" })
+                Assert.Contains(shown, text);
+            var jump = Regex.Match(Ui.Run("pdftotext", "-bbox \"" + pdf + "\" -"), "yMin=\"([0-9.]+)\"[^>]*>Allow<");
+            Assert.InRange(double.Parse(jump.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 54, 841 - 54); // within the margins
+        }
+        finally { foreach (var file in Directory.GetFiles(pdfs, "*.pdf").Except(before)) File.Delete(file); }
 
         int previewPages = 0;
         var preview = Ui.Answer(m.Item("&File", "Print pre&view...").PerformClick, f =>

@@ -128,6 +128,7 @@ static class Ui
     public static void SetShot(this MainForm m, int cbb, int shot)
     {
         var c = m.Grid("buildingBlocksSettingsChart");
+        c.CurrentCell = null; // a click on the cell begins editing it
         c.CurrentCell = c.Rows[cbb].Cells[0];
         var box = (ComboBox)c.EditingControl;
         box.SelectedIndex = shot;

@@ -1330,6 +1330,12 @@ namespace AutoReclosingHelp
          */
         private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
         {
+            if (!printDocument.PrintController.IsPreview)
+            {
+                // Mono places printed text in points, all else in 1/100 inch: the same 1/100 inch given in points.
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.ScaleTransform(0.72f, 0.72f);
+            }
             Rectangle reg = e.MarginBounds;
             float top = reg.Top;
             if (printCounter == 0)
