@@ -106,6 +106,9 @@ namespace IEDConfigurator.Tests
                     Assert.Equal(new object[] { "XXX", "XXXXXXXXXXXXXXXXXB", "2.0" }, new[] { "ProductTypeCode", "OrderCode", "IEDVersion" }.Select(p => ied.Dso.GetPropertyValue(p)));
                     Assert.Equal(3, Cds(host).HardwareModules.Length);
                     Assert.Equal(3, XElement.Load(Path.Combine(host.Folder, "data", "CDS", ied.GuidValue + ".xml")).Elements("HardwareModule").Count());
+                    File.Delete(copy + "AD.xml");
+                    Assert.Equal(": Success :)", Click(host, "Add Type Data", "OK", "Open:" + file, "Yes", "OK").Last()); // now with version letter B
+                    Assert.Equal((copy + "AD.xml", true), (ied.Dso.GetPropertyValue("ADFilePath"), File.Exists(copy + "AD.xml")));
                 }
                 finally
                 {

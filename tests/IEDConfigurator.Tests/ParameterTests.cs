@@ -166,8 +166,9 @@ namespace IEDConfigurator.Tests
             string broken = Path.Combine(Path.GetTempPath(), "broken-ad-" + System.Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(broken, "<AD xmlns:commonSA=\"commonSA.dravevio.com\"><commonSA:Object type=\"FUNCTION\"></AD>");
             string function = Node("Function", "F", "PHLPTOC+Settings");
-            using (Host host = NewHost(Ied("NoAD", CodeB, function.Replace("\"F\"", "\"F1\"")),
-                Ied("NoTexts", CodeB, Prop("ADFilePath", Path.Combine(designs, "3.0", "pc00_complete.xml")), function.Replace("\"F\"", "\"F2\"")),
+            string missing = Prop("ADFilePath", Path.Combine(designs, "3.0", "missing.xml"));
+            using (Host host = NewHost(Ied("NoAD", CodeB, missing, function.Replace("\"F\"", "\"F1\"")),
+                Ied("NoAD2", CodeC, missing, function.Replace("\"F\"", "\"F2\"")),
                 Ied("Broken", CodeC, Prop("ADFilePath", broken), function.Replace("\"F\"", "\"F3\""))))
             {
                 Assert.Null(host.Tiger.GetParameters(host.Node("F1")));
