@@ -12,6 +12,8 @@
 //   create <parent node> <object type>      creates an object (ObjectCreate hooks run)
 //   open | close                            opens / closes the project (ProjectOpen hooks and events)
 //   verbs <node> | click <node> <verb caption> | docs <node>
+//   click <node> <document caption>         opens a document as the framework does: "program?arguments"
+//                                           starts the program with the arguments, a plain file is opened
 //   import <node> [<file>]                  imports an SCL file as the configuration wizard does
 //   properties, attributes, session, typedata   CommandsIdentity.cs (object type, properties, project life)
 //   parameters, lns, menu, cultures, choose     CommandsParameters.cs (AD parameters, menus, texts)
@@ -23,6 +25,7 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -112,6 +115,15 @@ namespace ExampleHost
         {
             IPCMNavigatorStructureObject nso = Node(args[0]);
             PCMVerb verb = ((IPCMObjectType)objectType).GetVerbs(nso).FirstOrDefault(v => v.Caption == args[1]);
+            PCMDocumentVerb document = verb != null ? null : ((IPCMDocumentViewer)objectType).GetDocumentVerbs(nso).FirstOrDefault(d => d.Caption == args[1]);
+            if (document != null)
+            {
+                int question = document.Path.IndexOf('?');
+                ProcessStartInfo start = question < 0 ? new ProcessStartInfo(document.Path)
+                    : new ProcessStartInfo(document.Path.Substring(0, question), document.Path.Substring(question + 1));
+                Console.WriteLine("started " + start.FileName + " " + start.Arguments + " (process " + Process.Start(start).Id + ")"); // Mono runs a .NET .exe itself
+                return;
+            }
             if (verb == null)
             {
                 Console.Error.WriteLine("No verb \"" + args[1] + "\" on " + args[0]);
