@@ -121,7 +121,14 @@ namespace ExampleHost
                 int question = document.Path.IndexOf('?');
                 ProcessStartInfo start = question < 0 ? new ProcessStartInfo(document.Path)
                     : new ProcessStartInfo(document.Path.Substring(0, question), document.Path.Substring(question + 1));
-                Console.WriteLine("started " + start.FileName + " " + start.Arguments + " (process " + Process.Start(start).Id + ")"); // Mono runs a .NET .exe itself
+                try
+                {
+                    Console.WriteLine("started " + start.FileName + " " + start.Arguments + " (process " + Process.Start(start).Id + ")"); // Mono runs a .NET .exe itself
+                }
+                catch (Win32Exception e) // no program for the file on this desktop
+                {
+                    Console.Error.WriteLine("Could not open " + start.FileName + ": " + e.Message);
+                }
                 return;
             }
             if (verb == null)
