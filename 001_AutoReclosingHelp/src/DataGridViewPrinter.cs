@@ -342,6 +342,7 @@ namespace AutoReclosingHelp {
                         g.DrawString(getCellText(rowIndex, i), dataGridView.Font, textBrush,
                             new RectangleF(x + CELL_PADDING, y, columnWidths[i] - 2 * CELL_PADDING, height), format);
                         textBrush.Dispose();
+                        format.Dispose();
                     }
                     x += columnWidths[i];
                 }

@@ -299,6 +299,7 @@ namespace AutoReclosingHelp
                     captionColumnWidth = (int)(size.Width + 20);
                 }
             }
+            graphics.Dispose();
 
             columnWidth = (maxWidth - captionColumnWidth) / NUMBER_OF_SIGNALS;
         }
@@ -319,6 +320,7 @@ namespace AutoReclosingHelp
                     height = (int)size.Height;
                 }
             }
+            graphics.Dispose();
 
             ColumnHeadersHeight = height + 10;
         }

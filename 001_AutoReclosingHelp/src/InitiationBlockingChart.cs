@@ -194,6 +194,7 @@ namespace AutoReclosingHelp
                     rowHeaderWidth = (int)(size.Width + 20);
                 }
             }
+            graphics.Dispose();
             if (rowHeaderWidth > width / 3)
             {
                 rowHeaderWidth = width / 3;
@@ -247,6 +248,7 @@ namespace AutoReclosingHelp
                 RowHeadersWidth - 10, e.RowBounds.Height);
             e.Graphics.DrawString(rowCaptions[e.RowIndex], Font, captionBrush, captionBounds, captionFormat);
             captionBrush.Dispose();
+            captionFormat.Dispose();
         }
     }
 }

@@ -90,7 +90,7 @@ namespace AutoReclosingHelp
                 if (CBBSize.Width > m5Size.Width)
                 {
                     m5 = CBBString + 0;
-                    m5Size = graphics.MeasureString(CBBString, new Font("Arial", fontSize));
+                    m5Size = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
                 }
                 SizeF finalTripSize = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
                 if (finalTripSize.Width > m5Size.Width)
@@ -98,7 +98,7 @@ namespace AutoReclosingHelp
                     m5 = finalTripString;
                     m5Size = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
                 }
-                while (m5Size.Width + 10 > (this.Width - m4Size.Width) / 8)
+                while (fontSize > 1 && m5Size.Width + 10 > (this.Width - m4Size.Width) / 8)
                 {
                     fontSize--;
                     m4Size = graphics.MeasureString(m4, new Font("Arial", fontSize));

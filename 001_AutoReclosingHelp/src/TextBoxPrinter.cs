@@ -49,12 +49,12 @@ namespace AutoReclosingHelp {
 
                 indexOfCarriageReturn = textBox.Text.IndexOf("\n", index);
 
+                lastIndex = index;
+
                 if (position > lowerMargin) {
                     lastPosition = printDocument.DefaultPageSettings.Margins.Top;
                     return true;   // print another page
                 }
-
-                lastIndex = indexOfCarriageReturn;
             }
 
             string lastLine = (textBox.Text.Substring(index));

@@ -24,6 +24,10 @@ public class JobTests
         var about = Ui.Answer(m.Item("&Help", "&About").PerformClick, Ui.Press("OK")).Single();
         Assert.StartsWith("About AutoReclosing Help\nAutoReclosing Help\nVersion", about);
         Assert.Contains("Always check the final settings against the relay documentation.", about);
+
+        Environment.SetEnvironmentVariable("PCMDATADIR", null); // not set: the user's application data folder
+        using var unset = new MainForm(null);
+        Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AutoReclosing Help"), unset.F<string>("applicationFolder"));
     }
 
     [Fact]
@@ -93,6 +97,10 @@ public class JobTests
         Assert.Equal((true, Color.LightGreen), (b[1].Checked, b[1].BackColor));
         Assert.Equal(new[] { false, true, false, false, false, false }, m.Marked("initiationChart"));
         Assert.Equal(m.Marked("initiationChart"), m.Marked("blockingChart"));
+
+        var narrow = new SimulationGraphPanel(m.F<System.Resources.ResourceManager>("resourceManager"), new int[7], new bool[7][], new bool[7][], false, new bool[6]) { Width = 0 };
+        narrow.simulate(new int[7], new bool[7][], new bool[7][], false, new bool[6]); // not sized yet: the smallest font
+        Assert.Equal(1, narrow.F<Font>("drawFont").Size);
     }
 
     [Fact]
@@ -202,26 +210,36 @@ public class JobTests
         using var m = Ui.Open();
         m.F<TextBox>("commentTextBox").Text = string.Join("\n", Enumerable.Range(1, 150).Select(i => "Comment line " + i));
         var pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF"); // where cups-pdf puts the jobs
-        var before = Directory.GetFiles(Directory.CreateDirectory(pdfs).FullName);
-        Assert.StartsWith("Print\n", Ui.Answer(m.F<ToolStripButton>("printButton").PerformClick, Ui.Press("OK")).Single());
-        int pages = 0;
-        string pdf = null;
-        Ui.Pump(() =>
+        Directory.CreateDirectory(pdfs);
+        void Printed(Action print)
         {
-            pdf = Directory.GetFiles(pdfs, "*.pdf").Except(before).FirstOrDefault();
-            var match = Regex.Match(pdf == null ? "" : Ui.Run("pdfinfo", "\"" + pdf + "\""), @"Pages:\s+(\d+)");
-            return match.Success && (pages = int.Parse(match.Groups[1].Value)) > 0;
-        }, 60000);
-        try
-        {
-            Assert.InRange(pages, 3, 20);
-            var text = Ui.Run("pdftotext", "-layout \"" + pdf + "\" -"); // what the printed pages hold, as preview shows it
-            foreach (var shown in new[] { "AR sequence", "Shot number", "CBB1", "INIT_6", "Blk signals CBB7", "Initiation chart", "Comment line 150" })
-                Assert.Contains(shown, text);
-            var jump = Regex.Match(Ui.Run("pdftotext", "-bbox \"" + pdf + "\" -"), "yMin=\"([0-9.]+)\"[^>]*>Allow<");
-            Assert.InRange(double.Parse(jump.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 54, 841 - 54); // within the margins
+            var before = Directory.GetFiles(pdfs);
+            print();
+            int pages = 0;
+            string pdf = null;
+            Ui.Pump(() =>
+            {
+                pdf = Directory.GetFiles(pdfs, "*.pdf").Except(before).FirstOrDefault();
+                var match = Regex.Match(pdf == null ? "" : Ui.Run("pdfinfo", "\"" + pdf + "\""), @"Pages:\s+(\d+)");
+                return match.Success && (pages = int.Parse(match.Groups[1].Value)) > 0;
+            }, 60000);
+            try
+            {
+                Assert.InRange(pages, 3, 20);
+                var text = Ui.Run("pdftotext", "-layout \"" + pdf + "\" -"); // what the printed pages hold, as preview shows it
+                foreach (var shown in new[] { "AR sequence", "Shot number", "CBB1", "INIT_6", "Blk signals CBB7", "Initiation chart", "Comment line 150" })
+                    Assert.Contains(shown, text);
+                // Each comment line once, in order; a page goes on with the next line at its top margin.
+                Assert.Equal(Enumerable.Range(1, 150), Regex.Matches(text, @"Comment line (\d+)").Cast<Match>().Select(l => int.Parse(l.Groups[1].Value)));
+                var bbox = Ui.Run("pdftotext", "-bbox \"" + pdf + "\" -");
+                foreach (var page in bbox.Split(new[] { "<page " }, StringSplitOptions.None).Where(p => p.Contains(">Comment<")).Skip(1))
+                    Assert.InRange(double.Parse(Regex.Match(page, "yMin=\"([0-9.]+)\"[^>]*>Comment<").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 54, 56.5); // not a blank line lower
+                var jump = Regex.Match(bbox, "yMin=\"([0-9.]+)\"[^>]*>Allow<");
+                Assert.InRange(double.Parse(jump.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 54, 841 - 54); // within the margins
+            }
+            finally { foreach (var file in Directory.GetFiles(pdfs, "*.pdf").Except(before)) File.Delete(file); }
         }
-        finally { foreach (var file in Directory.GetFiles(pdfs, "*.pdf").Except(before)) File.Delete(file); }
+        Printed(() => Assert.StartsWith("Print\n", Ui.Answer(m.F<ToolStripButton>("printButton").PerformClick, Ui.Press("OK")).Single()));
 
         int previewPages = 0;
         var preview = Ui.Answer(m.Item("&File", "Print pre&view...").PerformClick, f =>
@@ -232,6 +250,8 @@ public class JobTests
         }).Single();
         Assert.DoesNotContain("could not be shown", preview);
         Assert.InRange(previewPages, 3, 20);
+        var document = m.F<PrintDocument>("printDocument"); // the preview window's print button prints the document (Mono's does nothing)
+        Printed(() => { document.PrintController = new StandardPrintController(); document.Print(); });
     }
 
     [Fact]

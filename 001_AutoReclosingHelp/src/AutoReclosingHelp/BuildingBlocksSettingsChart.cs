@@ -110,6 +110,7 @@ namespace AutoReclosingHelp
             {
                 SVComboBoxColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
+            graphics.Dispose();
             SVComboBoxColumn.Name = columnCaptions[0];
             SVComboBoxColumn.Items.AddRange(s);
             SVComboBoxColumn.DisplayMember = "0 "+resourceManager.GetString("notInUse");
@@ -212,6 +213,7 @@ namespace AutoReclosingHelp
                     rowHeaderWidth = (int)(size.Width + 20);
                 }
             }
+            graphics.Dispose();
 
             RowHeadersWidth = rowHeaderWidth;
         }
@@ -237,6 +239,7 @@ namespace AutoReclosingHelp
                     maximumWidth = (int)(size.Width + 10);
                 }
             }
+            graphics.Dispose();
             columnWidth = maximumWidth;
             if (columnWidth > MAX_COLUMN_WIDTH)
             {
@@ -290,6 +293,7 @@ namespace AutoReclosingHelp
             Rows[e.RowIndex].HeaderCell.Style.ForeColor = RowHeadersDefaultCellStyle.ForeColor;
             e.Graphics.DrawString(rowCaptions[e.RowIndex], Font, SVBrush,
                 e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + (e.RowBounds.Height - SVSizeF.Height) / 2);
+            SVBrush.Dispose();
         }
     }
 

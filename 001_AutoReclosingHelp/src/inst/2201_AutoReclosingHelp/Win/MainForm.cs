@@ -109,19 +109,21 @@ namespace AutoReclosingHelp
             resourceManager = new ResourceManager("AutoReclosingHelp.Dyn_AutoReclosingHelp", Assembly.GetExecutingAssembly());
             printDocument = new PrintDocument();
             printDocument.PrintPage += new PrintPageEventHandler(printDocument_PrintPage);
+            printDocument.BeginPrint += delegate { printCounter = 0; }; // Every print, also the one from the preview window, starts at the first stage.
             printDocument.DefaultPageSettings.Margins = new Margins(PRINT_MARGIN, PRINT_MARGIN, PRINT_MARGIN, PRINT_MARGIN);
             lastOpenedSampleName = "";
             simulationButtonUncheckedBackColor = Color.LightGray;
             simulationButtonCheckedBackColor = Color.LightGreen;
 
-            // Create folder paths.
-            if (System.Environment.GetEnvironmentVariable("PCMDATADIR").EndsWith(Path.DirectorySeparatorChar.ToString()))
+            // Create folder paths (without PCMDATADIR under the user's application data folder).
+            string dataFolder = System.Environment.GetEnvironmentVariable("PCMDATADIR") ?? System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+            if (dataFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                this.applicationFolder = System.Environment.GetEnvironmentVariable("PCMDATADIR") + "AutoReclosing Help";
+                this.applicationFolder = dataFolder + "AutoReclosing Help";
             }
             else
             {
-                this.applicationFolder = System.Environment.GetEnvironmentVariable("PCMDATADIR") + Path.DirectorySeparatorChar + "AutoReclosing Help";
+                this.applicationFolder = dataFolder + Path.DirectorySeparatorChar + "AutoReclosing Help";
             }
             this.samplesFolder = this.applicationFolder + Path.DirectorySeparatorChar + "Samples";
             this.savedSettingsFolder = this.applicationFolder + Path.DirectorySeparatorChar + "SavedSettings";
@@ -439,6 +441,7 @@ namespace AutoReclosingHelp
                 {
                     simulationInitButtons[i].TextAlign = ContentAlignment.MiddleCenter;
                 }
+                formGraphics.Dispose();
                 simulationInitButtonStates[i] = simulationInitButtons[i].Checked;
             }
 
@@ -649,16 +652,18 @@ namespace AutoReclosingHelp
          * Delete a sample file.
          * @param fileName The name of the sample file.
          */
-        private void deleteSampleFile(string fileName)
+        private bool deleteSampleFile(string fileName)
         {
             try
             {
                 File.Delete(samplesFolder + Path.DirectorySeparatorChar + fileName);
+                return true;
             }
             catch (Exception)
             {
                 MessageBox.Show(this, resourceManager.GetString("deleteSampleError"), resourceManager.GetString("error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 setSamplesToMenu(openSamplesDropDownButton, openSamplesMenuItem);
+                return false;
             }
         }
 
@@ -1039,7 +1044,7 @@ namespace AutoReclosingHelp
                     string fileName = ((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems[sampleMenuItemSelectedToBeRemoved].ToString();
                     if (MessageBox.Show(this, resourceManager.GetString("confirmSampleFileDeleteText") + " '" + fileName + "'" + resourceManager.GetString("questionMark"), resourceManager.GetString("confirmSampleFileDeleteCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     {
-                        deleteSampleFile(fileName);
+                        if (!deleteSampleFile(fileName)) return; // The menus are built anew from the files.
                         ((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems.RemoveAt(sampleMenuItemSelectedToBeRemoved);
                         if (((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems.Count == 0)
                         {
@@ -1317,6 +1322,7 @@ namespace AutoReclosingHelp
                 {
                     simulationInitButtons[i].TextAlign = ContentAlignment.MiddleCenter;
                 }
+                formGraphics.Dispose();
                 simulationInitButtons[i].Text = columnHeaders[i];
             }
             initiationChart.RowCaptions = columnHeaders;
@@ -1334,6 +1340,7 @@ namespace AutoReclosingHelp
             {
                 // Mono places printed text in points, all else in 1/100 inch: the same 1/100 inch given in points.
                 e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.ResetTransform(); // Mono draws every page of a print on the same graphics.
                 e.Graphics.ScaleTransform(0.72f, 0.72f);
             }
             Rectangle reg = e.MarginBounds;
