@@ -91,6 +91,11 @@ namespace ExampleHost
             };
             timer.Start();
             MethodInfo command = typeof(Program).GetMethod("Command_" + args[1], BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+            if (command == null)
+            {
+                Console.Error.WriteLine("Unknown command: " + args[1]);
+                Environment.Exit(2);
+            }
             command.Invoke(null, new object[] { args.Skip(2).ToArray() });
             timer.Stop();
         }

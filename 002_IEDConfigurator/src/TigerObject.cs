@@ -275,7 +275,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 {
                     string orderCode = (string)nso.Dso.GetPropertyValue("OrderCode");
                     string ordercode23ch = "";
-                    if (orderCode.Length != 0)
+                    if (orderCode.Length > 17)
                     {
                         ordercode23ch = orderCode.Substring(17, 1);
                     }

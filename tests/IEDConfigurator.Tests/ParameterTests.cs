@@ -231,6 +231,17 @@ namespace IEDConfigurator.Tests
         }
 
         [Fact]
+        public void AFunctionGuidGivesTheNodeNameAndTheCategoryWithoutTheInstanceNumber()
+        {
+            string ad = Path.Combine(Path.GetTempPath(), "guid-ad-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(ad, "<AD xmlns:commonSA=\"commonSA.dravevio.com\"><commonSA:Object type=\"FUNCTION\" guid=\"" + EthernetGuid + "\">"
+                + "<commonSA:Name>Ethernet_Settings_2</commonSA:Name><commonSA:Node id=\"E\" name=\"Ethernet (rear)\"/></commonSA:Object></AD>");
+            using (Host host = NewHost(Ied("IED1", CodeC, Prop("ADFilePath", ad))))
+                Assert.Equal("Ethernetrear+Settings", ConPackUtilities.GetTypeNameWithGuid(new System.Guid(EthernetGuid), host.Node("IED1"), true, ""));
+            File.Delete(ad);
+        }
+
+        [Fact]
         public void DuplicateMenusAreMergedAtEveryDepth()
         {
             string ad = Path.Combine(Path.GetTempPath(), "menus-ad-" + System.Guid.NewGuid().ToString("N") + ".xml");

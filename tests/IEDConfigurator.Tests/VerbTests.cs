@@ -126,6 +126,14 @@ namespace IEDConfigurator.Tests
                 Dialogs dialogs = Dialogs.Run(() => Click(host, "Fault Record Tool"), "Close");
                 Assert.Equal("Fault Record Tool - IED1: 2 fault record(s) of IED1.", dialogs.Shown.Single());
                 Assert.True(dialogs.Windows.Single().IsDisposed);
+
+                Click(host, "Fault Record Tool");
+                Click(host, "Fault Record Tool");
+                Form[] forms = Application.OpenForms.Cast<Form>().Where(f => f.Text.StartsWith("Fault Record Tool")).ToArray();
+                forms[0].Close(); // the second one stays open
+                Assert.Equal(new[] { true, false }, forms.Select(f => f.IsDisposed));
+                forms[1].Close();
+                Assert.True(forms[1].IsDisposed);
             }
         }
 

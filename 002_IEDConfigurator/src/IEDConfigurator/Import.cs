@@ -63,6 +63,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 				MessageBox.Show(resourceManager.GetString("operationWasCanceled")+"\n\n"+Helper.GetInnerErrors(e), 
 					resourceManager.GetString("import"),
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
 			}
 
 			if(protocol.StartsWith("IEC61850"))

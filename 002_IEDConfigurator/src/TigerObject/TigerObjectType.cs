@@ -407,28 +407,32 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                     }
                                 }
                             }
+                            // Each function's menu gets the new level with its own Node's id and name.
+                            if (xLCD != null && !string.IsNullOrEmpty(xNodeId) && !string.IsNullOrEmpty(xNodeName))
+                            {
+                                foreach (XmlNode dubbed in duplicatesToRemove)
+                                {
+                                    dubbed.ParentNode.RemoveChild(dubbed);
+                                }
+                                XmlElement newMenus = xmlDocument.CreateElement(xLCD.Prefix, "Menu", xLCD.NamespaceURI);
+                                XmlAttribute idAtt = xmlDocument.CreateAttribute("id");
+                                idAtt.Value = xNodeId;
+                                XmlAttribute nameAtt = xmlDocument.CreateAttribute("name");
+                                nameAtt.Value = xNodeName;
+                                newMenus.Attributes.Append(idAtt);
+                                newMenus.Attributes.Append(nameAtt);
+                                foreach (XmlNode moved in globalList)
+                                {
+                                    dub = moved;
+                                    newMenus.AppendChild(dub);
+                                }
+                                xLCD.AppendChild(newMenus);
+                            }
+                            xLCD = null;
+                            globalList.Clear();
+                            duplicatesToRemove.Clear();
                         }
                     }
-                }
-                if (xLCD != null && !string.IsNullOrEmpty(xNodeId) && !string.IsNullOrEmpty(xNodeName))
-                {
-                    foreach (XmlNode dubbed in duplicatesToRemove)
-                    {
-                        dubbed.ParentNode.RemoveChild(dubbed);
-                    }
-                    XmlElement newMenus = xmlDocument.CreateElement(xLCD.Prefix, "Menu", xLCD.NamespaceURI);
-                    XmlAttribute idAtt = xmlDocument.CreateAttribute("id");
-                    idAtt.Value = xNodeId;
-                    XmlAttribute nameAtt = xmlDocument.CreateAttribute("name");
-                    nameAtt.Value = xNodeName;
-                    newMenus.Attributes.Append(idAtt);
-                    newMenus.Attributes.Append(nameAtt);
-                    foreach (XmlNode moved in globalList)
-                    {
-                        dub = moved;
-                        newMenus.AppendChild(dub);
-                    }
-                    xLCD.AppendChild(newMenus);
                 }
             }
             catch (Exception e)

@@ -178,6 +178,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         form.ShowDialog();
 
                         appdata_version = form.GetSelectedApplicationDesign();
+                        form.Dispose();
                         form = null;
                         System.Windows.Forms.Application.DoEvents();
                     }
@@ -447,10 +448,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                         }
                                     }
                                 }                                    
+                                reader.Close();
                             }
                             catch
                             {
                                 new PCMToolMessage(resourceManager.GetString("invalidXMLFile"), Category.ToolError);
+                                if (reader != null) reader.Close();
                                 return null;
                             }
                         }
@@ -625,7 +628,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             string language = Tiger.ConPackUtilities.ConPackUtilities.Map_to_InternalLanguageName(currentCulture);
 
-            if (!Directory.Exists(Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(), conPackVersion), "Language Support"), language))) language = currentCulture.Name.Substring(0, 2);
+            if (!Directory.Exists(Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(), conPackVersion), "Language Support"), language)) && currentCulture != null && currentCulture.Name.Length > 1) language = currentCulture.Name.Substring(0, 2);
             if (currentCulture != null && currentCulture.Name != null && language.Length > 1)
                 resourceFile = Path.Combine(Path.Combine(Path.Combine(GetThisDescriptionFileDirectory(), conPackVersion),"Language Support"), language);
             else
@@ -687,6 +690,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    resMan.ReleaseAllResources();
                 }
             }
             return name;

@@ -401,6 +401,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     else
                     {
                         // if no function menu can be generated...
+                        reader.Close();
                         return null;
                     }
 
@@ -413,6 +414,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 catch
                 {
                     new PCMToolMessage(resourceManager.GetString("invalidXMLFile"), LogCat.Warning);
+                    if (reader != null) reader.Close();
                     return null;
                 }
 

@@ -364,6 +364,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         xmlReader.Close();
                         return null;
                     }
+                    finally
+                    {
+                        xmlReader.Close();
+                    }
                     xmlReader.Close();
 
                     long timeDif = DateTime.Now.Ticks;
@@ -700,6 +704,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    tempRM.ReleaseAllResources();
                 }
             }
             return name;

@@ -115,6 +115,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     AppDesignSelection ADS = new AppDesignSelection(nso);
                     ADS.ShowDialog();
                     appdata_version = ADS.GetSelectedApplicationDesign();
+                    ADS.Dispose();
                     ADS = null;
                     Application.DoEvents();
                 }
@@ -346,11 +347,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 }
                             }
                         }
+                        objReader.Close();
                     }
                     catch
                     {
                         //Logging invalid XML file and return
                         PCMToolMessage LogMessage = new PCMToolMessage(resourceManager.GetString("invalidXMLFile"), DRAVEVIO.PCM.Utility.Logging.Category.Warning);
+                        if (objReader != null) objReader.Close();
                         return null;
                     }
                 }

@@ -397,7 +397,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger.ConPackUtilities
             if (int.TryParse(category, out number) && functionName.LastIndexOf("_") > 0)
             {
                 string rest = functionName.Substring(0, functionName.LastIndexOf("_"));
-                category = functionName.Substring(rest.LastIndexOf("_") + 1);
+                category = rest.Substring(rest.LastIndexOf("_") + 1);
             }
             return category;
         }

@@ -92,6 +92,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             ConPackUtilities.AppDesignSelection ob = new ConPackUtilities.AppDesignSelection(nso);
                             ob.ShowDialog();
                             appdata_version = ob.GetSelectedApplicationDesign();
+                            ob.Dispose();
                             ob = null;
                             System.Windows.Forms.Application.DoEvents();
                         }
@@ -306,6 +307,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             new PCMToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, Category.FAIL);
                             reader.Close();
                             return null;
+                        }
+                        finally
+                        {
+                            reader.Close();
                         }
                         rm = null; //To dereference the resourcereader.
 

@@ -40,12 +40,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
         void fault_FormClosed(object sender, FormClosedEventArgs e)
         {
-            if (fault != null)
-            {
-                fault.FormClosed -= new FormClosedEventHandler(fault_FormClosed);
-                fault.Dispose();
-            }
-            fault = null;
+            faultForm1 closedForm = (faultForm1)sender;
+            closedForm.FormClosed -= new FormClosedEventHandler(fault_FormClosed);
+            closedForm.Dispose();
+            if (fault == closedForm)
+                fault = null;
         }
 
         /// <summary>
@@ -124,8 +123,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             t4 -= dtFile.Ticks;
                             fileReadTime += t4;
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            new ToolMessage(resourceManager.GetString("invalidProperties") + " " + ex.Message, LogCategory.Error);
                         }
                         if (functionid.Contains("."))
                         {
@@ -449,8 +449,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             t4 -= dtFile.Ticks;
                             fileReadTime += t4;
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            new ToolMessage(resourceManager.GetString("invalidProperties") + " " + ex.Message, LogCategory.Error);
                         }
                         if (functionid.Contains(".")) functionid = functionid.Replace(".", "_");
                         if (functionid.Contains("+"))

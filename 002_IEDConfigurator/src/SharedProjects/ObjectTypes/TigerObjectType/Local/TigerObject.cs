@@ -370,6 +370,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             parameters += orderCode.Substring(13, 1);
                             parameters += "\"";                       
                         }
+                        else
+                        {
+                            parameters += "?\"";
+                            parameters += System.IO.Path.GetDirectoryName(labelGeneratorPath) + System.IO.Path.DirectorySeparatorChar;
+                            parameters += "default";
+                            parameters += "\"";
+                        }
                     }
                     else
                     {

@@ -45,21 +45,22 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI {
 
         private void getProps_Click(System.Object sender, PCMVerbEventArgs e)
         {
-            extraMenuBuilding = extraMenuBuilding / 10000;
-            fileReadTime = fileReadTime / 10000;
-            parameterTypeDataReading = parameterTypeDataReading / 10000;
-            menuTypeDataReading = menuTypeDataReading / 10000;
-            parameterReaderReading = parameterReaderReading / 10000;
-            menubuilder = menubuilder / 10000;
+            long extraMenuBuildingMs = extraMenuBuilding / 10000;
+            long fileReadTimeMs = fileReadTime / 10000;
+            long parameterTypeDataReadingMs = parameterTypeDataReading / 10000;
+            long menuTypeDataReadingMs = menuTypeDataReading / 10000;
+            long parameterReaderReadingMs = parameterReaderReading / 10000;
+            long menubuilderMs = menubuilder / 10000;
             IPCMConfigurationDataServer configData = (IPCMConfigurationDataServer)e.Nso.Kernel.GetServiceTool("ConfigurationDataServer");
+            configData.CDSResyncControlsEvent -= new CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
             configData.CDSResyncControlsEvent += new CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
 			new PCMToolMessage("Times used on this PCM session for this object for collecting parameter typedata:", Category.Debug, Name, e.Nso.Caption);
-			new PCMToolMessage("File access took: " + fileReadTime + "ms.", Category.Debug);
-			new PCMToolMessage("Extra menu bulding took: " + extraMenuBuilding + "ms.", Category.Debug);
-			new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReading + "ms.", Category.Debug);
-			new PCMToolMessage("Menu type data reading took: " + menuTypeDataReading + "ms.", Category.Debug);
-			new PCMToolMessage("Parameter reader reading took: " + parameterReaderReading + "ms.", Category.Debug);
-			new PCMToolMessage("Menu builder took: " + menubuilder + "ms.", Category.Debug);
+			new PCMToolMessage("File access took: " + fileReadTimeMs + "ms.", Category.Debug);
+			new PCMToolMessage("Extra menu bulding took: " + extraMenuBuildingMs + "ms.", Category.Debug);
+			new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReadingMs + "ms.", Category.Debug);
+			new PCMToolMessage("Menu type data reading took: " + menuTypeDataReadingMs + "ms.", Category.Debug);
+			new PCMToolMessage("Parameter reader reading took: " + parameterReaderReadingMs + "ms.", Category.Debug);
+			new PCMToolMessage("Menu builder took: " + menubuilderMs + "ms.", Category.Debug);
             new PCMToolMessage("Parameter outer loop: " + parameterLooperCount + " Parameter inner loop: " + parameterInnerLooperCount, Category.Debug);
             new PCMToolMessage("Menu outer loop: " + menuLooperCount + " Menu inner loop: " + menuInnerLooperCount, Category.Debug);
             IPCMCDSTypeData typeData = GetCDSTypeData(e.Nso);
@@ -202,6 +203,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI {
                     f.Controls.Add(pbi);
                     f.Controls.Add(pbo);
                     f.ShowDialog();
+                    f.Dispose();
 
                 }
             }

@@ -80,6 +80,7 @@ PCMI.Tools.SMTInterfaces.SMTCapability.IPCMSMTCapabilityBroker
 						MessageBox.Show(resourceManager.GetString("setTechnicalKeySucceeded"));
 				} while(dialogResult == DialogResult.Retry);
 			}
+			ns.Dispose();
 		}
 
 		private void cds_CDSResyncControlsEvent(PCMI.IPCMTool originatorTool, Guid rootObjectId)
