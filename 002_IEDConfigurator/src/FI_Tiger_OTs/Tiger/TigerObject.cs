@@ -361,14 +361,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     catch (XmlException ex)
                     {
                         new PCMToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, Category.ErrorDeveloper);
-                        xmlReader.Close();
                         return null;
                     }
                     finally
                     {
                         xmlReader.Close();
                     }
-                    xmlReader.Close();
 
                     long timeDif = DateTime.Now.Ticks;
                     timeDif -= executionSWStart.Ticks;

@@ -305,7 +305,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         catch (System.Xml.XmlException ex)
                         {
                             new PCMToolMessage(resourceManager.GetString("invalidXMLFile") + ex.Message, Category.FAIL);
-                            reader.Close();
                             return null;
                         }
                         finally
@@ -314,7 +313,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         }
                         rm = null; //To dereference the resourcereader.
 
-                        reader.Close();
                         long ticks = System.DateTime.Now.Ticks;
                         ticks = ticks - dtDatastart.Ticks;
                         parameterTypeDataReading = parameterTypeDataReading + ticks;

@@ -359,7 +359,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 string parameters = "";
                 try
                 {
-                    if (nso.Dso.HasProperty("OrderCode") && nso.Dso.GetPropertyValue("OrderCode") != null)
+                    if (nso.Dso.HasProperty("OrderCode") && nso.Dso.GetPropertyValue("OrderCode") != null && nso.Dso.GetPropertyValue("OrderCode").ToString().Length > 14)
                     {
                         orderCode = nso.Dso.GetPropertyValue("OrderCode").ToString();
                         if (orderCode.Length > 14)
@@ -369,13 +369,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             parameters += orderCode.Substring(3, 1);
                             parameters += orderCode.Substring(13, 1);
                             parameters += "\"";                       
-                        }
-                        else
-                        {
-                            parameters += "?\"";
-                            parameters += System.IO.Path.GetDirectoryName(labelGeneratorPath) + System.IO.Path.DirectorySeparatorChar;
-                            parameters += "default";
-                            parameters += "\"";
                         }
                     }
                     else
