@@ -86,36 +86,36 @@ namespace AutoReclosingHelp
                 new DataGridViewRowPostPaintEventHandler(BuildingBlocksSettingsChart_RowPostPaint);
             LostFocus += new EventHandler(SVBuildingBlocksSettingsChart_LostFocus);
 
-            String[] s = new String[6];
+            String[] shotNumberItems = new String[6];
             for (int i = 0; i < 6; i++)
             {
                 if (i == 0)
                 {
-                    s[i] = i + " " + resourceManager.GetString("notInUse");
+                    shotNumberItems[i] = i + " " + resourceManager.GetString("notInUse");
                 }
                 else
                 {
-                    s[i] = "" + i;
+                    shotNumberItems[i] = "" + i;
                 }
             }
 
             Graphics graphics = CreateGraphics();
-            DataGridViewComboBoxColumn SVComboBoxColumn = new DataGridViewComboBoxColumn();
-            SVComboBoxColumn.Width = columnWidth;
+            DataGridViewComboBoxColumn shotNumberColumn = new DataGridViewComboBoxColumn();
+            shotNumberColumn.Width = columnWidth;
             if (graphics.MeasureString(columnCaptions[0], Font).Width > columnWidth)
             {
-                SVComboBoxColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
+                shotNumberColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleLeft;
             }
             else
             {
-                SVComboBoxColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
+                shotNumberColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
             graphics.Dispose();
-            SVComboBoxColumn.Name = columnCaptions[0];
-            SVComboBoxColumn.Items.AddRange(s);
-            SVComboBoxColumn.DisplayMember = "0 "+resourceManager.GetString("notInUse");
-            SVComboBoxColumn.ValueMember = "0 "+resourceManager.GetString("notInUse");
-            Columns.Add(SVComboBoxColumn);
+            shotNumberColumn.Name = columnCaptions[0];
+            shotNumberColumn.Items.AddRange(shotNumberItems);
+            shotNumberColumn.DisplayMember = "0 "+resourceManager.GetString("notInUse");
+            shotNumberColumn.ValueMember = "0 "+resourceManager.GetString("notInUse");
+            Columns.Add(shotNumberColumn);
 
             for (int i = 0; i < 7; i++)
             {
@@ -286,14 +286,14 @@ namespace AutoReclosingHelp
                 | DataGridViewPaintParts.Focus
                 | DataGridViewPaintParts.SelectionBackground);
 
-            SizeF SVSizeF = e.Graphics.MeasureString(rowCaptions[e.RowIndex], Font);
+            SizeF captionSize = e.Graphics.MeasureString(rowCaptions[e.RowIndex], Font);
 
-            Brush SVBrush = new SolidBrush(RowHeadersDefaultCellStyle.ForeColor);
+            Brush captionBrush = new SolidBrush(RowHeadersDefaultCellStyle.ForeColor);
 
             Rows[e.RowIndex].HeaderCell.Style.ForeColor = RowHeadersDefaultCellStyle.ForeColor;
-            e.Graphics.DrawString(rowCaptions[e.RowIndex], Font, SVBrush,
-                e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + (e.RowBounds.Height - SVSizeF.Height) / 2);
-            SVBrush.Dispose();
+            e.Graphics.DrawString(rowCaptions[e.RowIndex], Font, captionBrush,
+                e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + (e.RowBounds.Height - captionSize.Height) / 2);
+            captionBrush.Dispose();
         }
     }
 

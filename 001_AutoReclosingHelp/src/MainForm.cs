@@ -274,7 +274,7 @@ namespace AutoReclosingHelp
         {
             buildingBlocksSettingsLabel = new Label();
             buildingBlocksSettingsLabel.Text = resourceManager.GetString("buildingBlockSettingsLabelText");
-            buildingBlocksSettingsLabel.Location = new Point(10, toolBar.Height + MARGIN_HEIGHT);
+            buildingBlocksSettingsLabel.Location = new Point(MARGIN_WIDTH, toolBar.Height + MARGIN_HEIGHT);
             Graphics graphics = CreateGraphics();
             buildingBlocksSettingsLabel.Height = (int)graphics.MeasureString(buildingBlocksSettingsLabel.Text, this.Font).Height;
             Controls.Add(buildingBlocksSettingsLabel);
@@ -310,7 +310,7 @@ namespace AutoReclosingHelp
             allowShotJumpCheckBox = new CheckBox();
             allowShotJumpCheckBox.Text = resourceManager.GetString("allowShotJump");
             allowShotJumpCheckBox.Width = buildingBlocksSettingsChart.ColumnWidthSum;
-            allowShotJumpCheckBox.Location = new Point(10, toolBar.Height + buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + 10);
+            allowShotJumpCheckBox.Location = new Point(MARGIN_WIDTH, toolBar.Height + buildingBlocksSettingsLabel.Height + buildingBlocksSettingsChart.Height + MARGIN_HEIGHT);
             allowShotJumpCheckBox.Height = 2 * allowShotJumpCheckBox.Height;
             allowShotJumpCheckBox.TextAlign = ContentAlignment.MiddleLeft;
             allowShotJumpCheckBox.Checked = true;
@@ -527,7 +527,7 @@ namespace AutoReclosingHelp
             // The group box.
             commentBox = new GroupBox();
             commentBox.Text = resourceManager.GetString("commentBoxText");
-            commentBox.Location = new Point(10, simulationTab.Location.Y + simulationTab.Height + MARGIN_HEIGHT);
+            commentBox.Location = new Point(MARGIN_WIDTH, simulationTab.Location.Y + simulationTab.Height + MARGIN_HEIGHT);
             commentBox.ForeColor = Color.Black;
             commentBox.Width = Width - MARGIN_WIDTH * 3;
 
@@ -952,14 +952,14 @@ namespace AutoReclosingHelp
             {
                 openSamplesButtonIndexInToolbar = toolBar.Items.IndexOf(openSamplesDropDownButton); // The index of the "Open samples ... " drop down button.
                 sampleMenuItemSelectedToBeRemoved = ((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems.IndexOf((ToolStripItem)sender);
-                int watX = 0, watY = 0;
+                int menuX = 0, menuY = 0;
                 for (int i = 0; i < openSamplesButtonIndexInToolbar; i++)
                 {
-                    watX += toolBar.Items[i].Width;
+                    menuX += toolBar.Items[i].Width;
                 }
-                watX += (e.X + MARGIN_WIDTH);
-                watY = (toolBar.Items[openSamplesButtonIndexInToolbar].Height + sampleMenuItemSelectedToBeRemoved * (((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems[sampleMenuItemSelectedToBeRemoved]).Height + e.Y);
-                deleteSampleContextMenu.Show(this, new Point(watX, watY));
+                menuX += (e.X + MARGIN_WIDTH);
+                menuY = (toolBar.Items[openSamplesButtonIndexInToolbar].Height + sampleMenuItemSelectedToBeRemoved * (((ToolStripDropDownButton)toolBar.Items[openSamplesButtonIndexInToolbar]).DropDownItems[sampleMenuItemSelectedToBeRemoved]).Height + e.Y);
+                deleteSampleContextMenu.Show(this, new Point(menuX, menuY));
             }
         }
 
@@ -1421,17 +1421,17 @@ namespace AutoReclosingHelp
                 {
                     Image img = (Image)resourceManager.GetObject("checkedIcon");
                     e.Graphics.DrawImage(img, (float)(e.MarginBounds.Left + 0),
-                                (float)(top));
+                                top);
                     e.Graphics.DrawString(allowShotJumpCheckBox.Text, allowShotJumpCheckBox.Font, new SolidBrush(allowShotJumpCheckBox.ForeColor),
-                        (float)(e.MarginBounds.Left + img.Width + 5), (float)(top), new StringFormat());
+                        (float)(e.MarginBounds.Left + img.Width + 5), top, new StringFormat());
                 }
                 else
                 {
                     Image img = (Image)resourceManager.GetObject("uncheckedIcon");
                     e.Graphics.DrawImage(img, (float)(e.MarginBounds.Left + 0),
-                                (float)(top));
+                                top);
                     e.Graphics.DrawString(allowShotJumpCheckBox.Text, allowShotJumpCheckBox.Font, new SolidBrush(allowShotJumpCheckBox.ForeColor),
-                        (float)(e.MarginBounds.Left + img.Width + 5), (float)(top), new StringFormat());
+                        (float)(e.MarginBounds.Left + img.Width + 5), top, new StringFormat());
                 }
                 printCounter++;
                 top = top + allowShotJumpCheckBox.Height + SPACE_BETWEEN_PRINT_CONTROLS;
@@ -1480,9 +1480,9 @@ namespace AutoReclosingHelp
                     }
                     e.Graphics.DrawString(simulationInitButtons[i].Text, simulationInitButtons[i].Font, new SolidBrush(simulationInitButtons[i].ForeColor), statusRectangle, stringFormat);
                 }
-                Bitmap b = new Bitmap(simulationGraphPanel.Width, simulationGraphPanel.Height);
-                simulationGraphPanel.DrawToBitmap(b, new Rectangle(0, 0, simulationGraphPanel.Width, simulationGraphPanel.Height));
-                e.Graphics.DrawImage(b, (float)(e.MarginBounds.Left + simulationInitButtons[0].Width + MARGIN_WIDTH), (float)(top));
+                Bitmap graphBitmap = new Bitmap(simulationGraphPanel.Width, simulationGraphPanel.Height);
+                simulationGraphPanel.DrawToBitmap(graphBitmap, new Rectangle(0, 0, simulationGraphPanel.Width, simulationGraphPanel.Height));
+                e.Graphics.DrawImage(graphBitmap, (float)(e.MarginBounds.Left + simulationInitButtons[0].Width + MARGIN_WIDTH), top);
                 printCounter++;
                 top = top + simulationGraphPanel.Height + SPACE_BETWEEN_PRINT_CONTROLS;
             }

@@ -76,40 +76,40 @@ namespace AutoReclosingHelp
             {
                 graphics = this.CreateGraphics(); // OnPaint replaces it with the paint event's graphics, which is gone afterwards.
                 int fontSize = 26;
-                string m4 = CBCloseString;
-                string m5 = shotString + 0;
-                SizeF m4Size = graphics.MeasureString(CBCloseString, new Font("Arial", fontSize));
-                SizeF m5Size = graphics.MeasureString(shotString + 0, new Font("Arial", fontSize));
-                SizeF m6Size = graphics.MeasureString(CBOpenString, new Font("Arial", fontSize));
-                if (m6Size.Width > m4Size.Width)
+                string startText = CBCloseString;
+                string shotLineText = shotString + 0;
+                SizeF startTextSize = graphics.MeasureString(CBCloseString, new Font("Arial", fontSize));
+                SizeF shotLineTextSize = graphics.MeasureString(shotString + 0, new Font("Arial", fontSize));
+                SizeF openSize = graphics.MeasureString(CBOpenString, new Font("Arial", fontSize));
+                if (openSize.Width > startTextSize.Width)
                 {
-                    m4 = CBOpenString;
-                    m4Size = graphics.MeasureString(CBOpenString, new Font("Arial", fontSize));
+                    startText = CBOpenString;
+                    startTextSize = graphics.MeasureString(CBOpenString, new Font("Arial", fontSize));
                 }
                 SizeF CBBSize = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
-                if (CBBSize.Width > m5Size.Width)
+                if (CBBSize.Width > shotLineTextSize.Width)
                 {
-                    m5 = CBBString + 0;
-                    m5Size = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
+                    shotLineText = CBBString + 0;
+                    shotLineTextSize = graphics.MeasureString(CBBString + 0, new Font("Arial", fontSize));
                 }
                 SizeF finalTripSize = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
-                if (finalTripSize.Width > m5Size.Width)
+                if (finalTripSize.Width > shotLineTextSize.Width)
                 {
-                    m5 = finalTripString;
-                    m5Size = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
+                    shotLineText = finalTripString;
+                    shotLineTextSize = graphics.MeasureString(finalTripString, new Font("Arial", fontSize));
                 }
-                while (fontSize > 1 && m5Size.Width + 10 > (this.Width - m4Size.Width) / 8)
+                while (fontSize > 1 && shotLineTextSize.Width + 10 > (this.Width - startTextSize.Width) / 8)
                 {
                     fontSize--;
-                    m4Size = graphics.MeasureString(m4, new Font("Arial", fontSize));
-                    m5Size = graphics.MeasureString(m5, new Font("Arial", fontSize));
+                    startTextSize = graphics.MeasureString(startText, new Font("Arial", fontSize));
+                    shotLineTextSize = graphics.MeasureString(shotLineText, new Font("Arial", fontSize));
                 }
-                shotLineWidth = (int)m5Size.Width;
-                upperLineYCoord = (int)(this.Height / 2 - (m5Size.Height / 2));
-                lowerLineYCoord = (int)(upperLineYCoord + (m5Size.Height * 2));
+                shotLineWidth = (int)shotLineTextSize.Width;
+                upperLineYCoord = (int)(this.Height / 2 - (shotLineTextSize.Height / 2));
+                lowerLineYCoord = (int)(upperLineYCoord + (shotLineTextSize.Height * 2));
 
-                upperTextYCoord = (int)(upperLineYCoord - m5Size.Height);
-                lowerTextYCoord = (int)(lowerLineYCoord - m5Size.Height);
+                upperTextYCoord = (int)(upperLineYCoord - shotLineTextSize.Height);
+                lowerTextYCoord = (int)(lowerLineYCoord - shotLineTextSize.Height);
 
                 drawFont = new Font("Arial", fontSize);
                 inited = true;
@@ -196,31 +196,31 @@ namespace AutoReclosingHelp
         }
         void drawShot(Graphics graphics, int cycle, int shotPointer, int CBB)
         {         
-            string m4 = "";
-            string m5 = "";
+            string upperText = "";
+            string lowerText = "";
             bool finalTrip = false;
             if (cycle == shotPointer)
             {
-                m4 = shotString + shotPointer;
+                upperText = shotString + shotPointer;
             }
             else if (shotPointer == 0)
             {
-                m4 = finalTripString;
+                upperText = finalTripString;
                 finalTrip = true;
             }
             else
             {
-                m4 = "\"" + shotString + shotPointer + "\"";
+                upperText = "\"" + shotString + shotPointer + "\"";
             }
             if (shotPointer > 0)
             {
-                m5 = CBBString + CBB;
+                lowerText = CBBString + CBB;
             }
-            SizeF m4Size = graphics.MeasureString(m4, drawFont);
-            SizeF m5Size = graphics.MeasureString(m5, drawFont);
+            SizeF upperTextSize = graphics.MeasureString(upperText, drawFont);
+            SizeF lowerTextSize = graphics.MeasureString(lowerText, drawFont);
 
-            graphics.DrawString(m4, drawFont, textDrawBrush, currentDrawXCoord + shotLineWidth / 2 - (int)(m4Size.Width / 2), upperTextYCoord);
-            graphics.DrawString(m5, drawFont, textDrawBrush, currentDrawXCoord + shotLineWidth / 2 - (int)(m5Size.Width / 2), lowerTextYCoord);
+            graphics.DrawString(upperText, drawFont, textDrawBrush, currentDrawXCoord + shotLineWidth / 2 - (int)(upperTextSize.Width / 2), upperTextYCoord);
+            graphics.DrawString(lowerText, drawFont, textDrawBrush, currentDrawXCoord + shotLineWidth / 2 - (int)(lowerTextSize.Width / 2), lowerTextYCoord);
 
             //Вертикалния старт на линията
             linePen = new Pen(verticalLineColor);
