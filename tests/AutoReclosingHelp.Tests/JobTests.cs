@@ -9,13 +9,13 @@ using Xunit;
 
 namespace AutoReclosingHelp.Tests;
 
-/// One test per job of the AutoReclosingHelp window (issue 2), driven through MainForm.
+/// One test per job of the AutoReclosingHelp window, driven through MainForm.
 public class JobTests
 {
     static string Row(MainForm m, string chart, int row) => m.Cells(chart)[row];
 
     [Fact]
-    public void J01_AboutDialogAtStartAndFromHelpMenu()
+    public void AboutDialogAtStartAndFromHelpMenu()
     {
         Environment.SetEnvironmentVariable("PCMDATADIR", Ui.Dir());
         using var m = new MainForm(null);
@@ -31,7 +31,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J02_ShotNumberComboBoxesChangeSimulationAndCharts()
+    public void ShotNumberComboBoxesChangeSimulationAndCharts()
     {
         using var m = Ui.Open();
         m.Tick(0, 0); // INIT_1 initiates CBB1
@@ -45,7 +45,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J03_SignalCheckBoxesChangeSimulationAndCharts()
+    public void SignalCheckBoxesChangeSimulationAndCharts()
     {
         using var m = Ui.Open();
         m.SetShot(0, 1);
@@ -63,7 +63,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J04_AllowShotJumpChangesSimulation()
+    public void AllowShotJumpChangesSimulation()
     {
         using var m = Ui.Open();
         m.SetShot(0, 1);
@@ -80,7 +80,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J05_SimulationButtonsDriveGraphAndMarkChartRows()
+    public void SimulationButtonsDriveGraphAndMarkChartRows()
     {
         using var m = Ui.Open();
         m.SetShot(0, 1);
@@ -104,7 +104,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J06_ColumnHeaderCommentShownEverywhereAndKeptForNextStart()
+    public void ColumnHeaderCommentShownEverywhereAndKeptForNextStart()
     {
         const string header = "INIT_2 Breaker failure";
         var dir = Ui.Dir();
@@ -125,7 +125,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J07_NewClearsEverySettingAndTheComment()
+    public void NewClearsEverySettingAndTheComment()
     {
         using var m = Ui.Open();
         var comment = m.F<TextBox>("commentTextBox");
@@ -149,7 +149,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J08_SaveSampleAndOpenItFromMenuAndToolbar()
+    public void SaveSampleAndOpenItFromMenuAndToolbar()
     {
         var dir = Ui.Dir();
         var samples = Ui.AppDir(dir, "Samples");
@@ -181,7 +181,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J09_DeleteSamplesFromFileMenuAndToolbarDropDown()
+    public void DeleteSamplesFromFileMenuAndToolbarDropDown()
     {
         var dir = Ui.Dir();
         var samples = Ui.AppDir(dir, "Samples");
@@ -205,7 +205,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_PrintAndPrintPreviewSeveralPages()
+    public void PrintAndPrintPreviewSeveralPages()
     {
         using var m = Ui.Open();
         m.F<TextBox>("commentTextBox").Text = string.Join("\n", Enumerable.Range(1, 150).Select(i => "Comment line " + i));
@@ -255,7 +255,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_AlwaysOnTopToggles()
+    public void AlwaysOnTopToggles()
     {
         using var m = Ui.Open();
         var item = m.Item("&Window", "&Always on top");
@@ -267,7 +267,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_GettingStartedFromF1AndToolbar()
+    public void GettingStartedFromF1AndToolbar()
     {
         var dir = Ui.Dir();
         var page = Path.Combine(Ui.AppDir(dir, "SavedSettings"), "GettingStarted.html");
@@ -286,7 +286,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_DarrecDocumentEnabledForExistingFileAndOpened()
+    public void DarrecDocumentEnabledForExistingFileAndOpened()
     {
         var bin = Ui.Dir();
         var doc = Path.Combine(bin, "DARREC manual.pdf");
@@ -315,7 +315,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_ExitClosesTheWindow()
+    public void ExitClosesTheWindow()
     {
         var dir = Ui.Dir();
         var m = Ui.Open(dir);
