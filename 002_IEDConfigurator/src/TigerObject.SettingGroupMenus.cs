@@ -97,12 +97,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             string str = "";
                             foreach (DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData par in collectedParameters[IEDNsoGuid][devApp])
                             {
-                                DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData t = par as DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData;
-
-                                if (((DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData_v11)t).Category == DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ParameterFunction.SettingGroup_Control)
+                                if (((DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData_v11)par).Category == DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ParameterFunction.SettingGroup_Control)
                                 {
                                     str = "";
-                                    str = t.NativeName;
+                                    str = par.NativeName;
                                     str = str.Substring(0, str.LastIndexOf("_"));
                                     str = str.Substring(0, str.LastIndexOf("_"));
                                     resp.Add(str);
@@ -143,12 +141,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             string str = "";
                             foreach (DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData par in collectedParameters[IEDNsoGuid][devApp])
                             {
-                                DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData t = par as DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData;
-
-                                if (((DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData_v11)t).Category == DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ParameterFunction.SettingGroup_Control)
+                                if (((DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterTypeData_v11)par).Category == DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.ParameterFunction.SettingGroup_Control)
                                 {
                                     str = "";
-                                    str = t.NativeName;
+                                    str = par.NativeName;
                                     str = str.Substring(0, str.LastIndexOf("_"));
                                     str = str.Substring(0, str.LastIndexOf("_"));
                                     resp.Add(str);
@@ -198,9 +194,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         {
             List<string> sgParameters = GetSettingGroupParameterNames(funcID, revID, nso, IEDNsoGuid);
 
-            DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu retValue = AddChildSGMenus(menu, sgParameters, GetParentIEDNso(nso));
-
-            return retValue;
+            return AddChildSGMenus(menu, sgParameters, GetParentIEDNso(nso));
         }//AddSettingGroupParameterMenus
 
         private DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu AddChildSGMenus(DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu menu, List<string> sgNames, IPCMNavigatorStructureObject iedNso)
@@ -209,7 +203,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             PST.ParameterMenu menuClone = new PST.ParameterMenu(menu.Name);
             menuClone.Caption = menu.Caption;
             menuClone.LinkedParameter = menu.LinkedParameter;
-            menuClone.Parent = (DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu)menu.Parent;
+            menuClone.Parent = menu.Parent;
 
             #region add SGRP-settingGroups to new menus and return them
             PST.ParameterMenu newSettings = new PST.ParameterMenu(menu.Name);
@@ -232,7 +226,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         PST.ParameterMenu tempClone = new PST.ParameterMenu(tempMenuClone.Name + "_" + i);
                         tempClone.Caption = tempMenuClone.Caption;
                         tempClone.LinkedParameter = tempMenuClone.LinkedParameter + "_SG_" + i;
-                        tempClone.Parent = (DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu)tempMenuClone.Parent;
+                        tempClone.Parent = tempMenuClone.Parent;
                         bool found = false;
                         foreach (DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu sgMenu in newSettings.Menus)
                         {
@@ -288,20 +282,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             Dictionary<XmlNode, List<XmlNode>> childrenToFoster = new Dictionary<XmlNode, List<XmlNode>>();
             List<XmlNode> duplicatesToRemove = new List<XmlNode>();
 
-            XmlNode docu;
-            XmlNode kid1;
-            XmlNode xmlNode;
-            XmlNode dubsParent;
-            XmlNode dub;
-            foreach (XmlNode node in xmlDocument.ChildNodes)
+            foreach (XmlNode documentChild in xmlDocument.ChildNodes)
             {
-                docu = node;
-                foreach (XmlNode node2 in docu.ChildNodes)
+                foreach (XmlNode objectNode in documentChild.ChildNodes)
                 {
-                    kid1 = node2;
-                    foreach (XmlNode node3 in kid1.ChildNodes)
+                    foreach (XmlNode xmlNode in objectNode.ChildNodes)
                     {
-                        xmlNode = node3;
                         if (string.Compare(xmlNode.LocalName, "Menu", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
                             foreach (XmlNode currNode in xmlNode.ParentNode.ChildNodes)
@@ -344,24 +330,19 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     }
                 }
             }
-            foreach (XmlNode dubPare in duplicateParentToRemove.Keys)
+            foreach (XmlNode dubsParent in duplicateParentToRemove.Keys)
             {
-                dubsParent = dubPare;
-
-                foreach (XmlNode column in duplicateParentToRemove[dubsParent])
+                foreach (XmlNode dub in duplicateParentToRemove[dubsParent])
                 {
-                    dub = column;
                     dubsParent.RemoveChild(dub);
                 }
             }
             foreach (XmlNode newParent in childrenToFoster.Keys)
             {
-                dubsParent = newParent;
-                if (duplicatesToRemove.Contains(dubsParent)) continue;
-                foreach (XmlNode row in childrenToFoster[dubsParent])
+                if (duplicatesToRemove.Contains(newParent)) continue;
+                foreach (XmlNode fosterChild in childrenToFoster[newParent])
                 {
-                    dub = row;
-                    dubsParent.AppendChild(dub);
+                    newParent.AppendChild(fosterChild);
                 }
             }
 
@@ -376,17 +357,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 string xNodeId = "";
                 string xNodeName = "";
                 XmlNode xLCD = null;
-                foreach (XmlNode node in xmlDocument.ChildNodes)
+                foreach (XmlNode documentChild in xmlDocument.ChildNodes)
                 {
-                    docu = node;
-                    foreach (XmlNode node2 in docu.ChildNodes)
+                    foreach (XmlNode objectNode in documentChild.ChildNodes)
                     {
-                        kid1 = node2;
-                        if (kid1.Prefix.Equals("commonSA") && kid1.LocalName.Equals("Object") && kid1.NodeType != XmlNodeType.EndElement && string.Compare(kid1.Attributes["type"].Value, "FUNCTION", StringComparison.InvariantCultureIgnoreCase) == 0)
+                        if (objectNode.Prefix.Equals("commonSA") && objectNode.LocalName.Equals("Object") && objectNode.NodeType != XmlNodeType.EndElement && string.Compare(objectNode.Attributes["type"].Value, "FUNCTION", StringComparison.InvariantCultureIgnoreCase) == 0)
                         {
-                            foreach (XmlNode subNode in kid1.ChildNodes)
+                            foreach (XmlNode xmlNode in objectNode.ChildNodes)
                             {
-                                xmlNode = subNode;
                                 if (string.Compare(xmlNode.LocalName, "Node", StringComparison.InvariantCultureIgnoreCase) == 0)
                                 {
                                     xNodeId = xmlNode.Attributes["id"].Value;
@@ -399,9 +377,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                         xLCD = xmlNode;
                                         foreach (XmlNode child in xmlNode.ChildNodes)
                                         {
-                                            dub = child;
-                                            globalList.Add(dub);
-                                            duplicatesToRemove.Add(dub);
+                                            globalList.Add(child);
+                                            duplicatesToRemove.Add(child);
                                         }
                                         break;
                                     }
@@ -423,8 +400,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 newMenus.Attributes.Append(nameAtt);
                                 foreach (XmlNode moved in globalList)
                                 {
-                                    dub = moved;
-                                    newMenus.AppendChild(dub);
+                                    newMenus.AppendChild(moved);
                                 }
                                 xLCD.AppendChild(newMenus);
                             }
@@ -491,25 +467,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     RecursiveMenuFixer(parentNodesChildren);
                 }
             }
-            foreach (XmlNode dupPareNT in duplicateParentToRemove.Keys)
+            foreach (XmlNode dubParent in duplicateParentToRemove.Keys)
             {
-                XmlNode dubParent = dupPareNT;
-
-                foreach (XmlNode row in duplicateParentToRemove[dubParent])
+                foreach (XmlNode dub in duplicateParentToRemove[dubParent])
                 {
-                    XmlNode dub = row;
                     dubParent.RemoveChild(dub);
                 }
             }
             foreach (XmlNode newParent in childrenToFoster.Keys)
             {
-                XmlNode dubsParent = newParent;
-                if (!duplicatesToRemove.Contains(dubsParent))
+                if (!duplicatesToRemove.Contains(newParent))
                 {
-                    foreach (XmlNode row in childrenToFoster[dubsParent])
+                    foreach (XmlNode fosterChild in childrenToFoster[newParent])
                     {
-                        XmlNode dub = row;
-                        dubsParent.AppendChild(dub);
+                        newParent.AppendChild(fosterChild);
                     }
                 }
             }
