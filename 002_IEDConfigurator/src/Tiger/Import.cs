@@ -422,7 +422,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.Tiger
 			
 				try
 				{
-					if(((System.Collections.ArrayList)((DRAVEVIO.PCM.Data.DataStructureObject)nso.Dso).DataStructureTypeCollection).Contains(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType.AccessDevice))
+					if(((DRAVEVIO.PCM.Data.DataStructureObject)nso.Dso).DataStructureTypeCollection.Contains(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType.AccessDevice))
 					{
 						protocolItem = ns.GetObject(nso.Dso);
 					}
