@@ -45,12 +45,12 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI {
 
         private void getProps_Click(System.Object sender, PCMVerbEventArgs e)
         {
-            long extraMenuBuildingMs = extraMenuBuilding / 10000;
-            long fileReadTimeMs = fileReadTime / 10000;
-            long parameterTypeDataReadingMs = parameterTypeDataReading / 10000;
-            long menuTypeDataReadingMs = menuTypeDataReading / 10000;
-            long parameterReaderReadingMs = parameterReaderReading / 10000;
-            long menubuilderMs = menubuilder / 10000;
+            long extraMenuBuildingMs = extraMenuBuilding / TimeSpan.TicksPerMillisecond;
+            long fileReadTimeMs = fileReadTime / TimeSpan.TicksPerMillisecond;
+            long parameterTypeDataReadingMs = parameterTypeDataReading / TimeSpan.TicksPerMillisecond;
+            long menuTypeDataReadingMs = menuTypeDataReading / TimeSpan.TicksPerMillisecond;
+            long parameterReaderReadingMs = parameterReaderReading / TimeSpan.TicksPerMillisecond;
+            long menuBuildingMs = menuBuilding / TimeSpan.TicksPerMillisecond;
             IPCMConfigurationDataServer configData = (IPCMConfigurationDataServer)e.Nso.Kernel.GetServiceTool("ConfigurationDataServer");
             configData.CDSResyncControlsEvent -= new CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
             configData.CDSResyncControlsEvent += new CDSResyncControlsEventHandler(cds_CDSResyncControlsEvent);
@@ -60,7 +60,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI {
 			new PCMToolMessage("Parameter type data reading took: " + parameterTypeDataReadingMs + "ms.", Category.Debug);
 			new PCMToolMessage("Menu type data reading took: " + menuTypeDataReadingMs + "ms.", Category.Debug);
 			new PCMToolMessage("Parameter reader reading took: " + parameterReaderReadingMs + "ms.", Category.Debug);
-			new PCMToolMessage("Menu builder took: " + menubuilderMs + "ms.", Category.Debug);
+			new PCMToolMessage("Menu builder took: " + menuBuildingMs + "ms.", Category.Debug);
             new PCMToolMessage("Parameter outer loop: " + parameterLooperCount + " Parameter inner loop: " + parameterInnerLooperCount, Category.Debug);
             new PCMToolMessage("Menu outer loop: " + menuLooperCount + " Menu inner loop: " + menuInnerLooperCount, Category.Debug);
             IPCMCDSTypeData typeData = GetCDSTypeData(e.Nso);
@@ -85,7 +85,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI {
                         housingsStr = housingsStr + "\tModuleTypes:\n";
                         foreach (IHardwareModuleType hwmt in ht.ModuleTypes)
                         {
-                            IHardwareModuleType tigerm = (IHardwareModuleType)hwmt;
+                            IHardwareModuleType tigerm = hwmt;
                             try
                             {
                                 if (tigerm.HwModuleBitmapBinaryInputs != null && tigerm.HwModuleBitmapBinaryOutputs != null)

@@ -33,18 +33,18 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer.IParameterMenu pMenu = null;
             System.Xml.XmlTextReader objReader = null;
             string compFunctions = "";
-            string functionPart = "";
-            string functionPart2 = "";
+            string functionID = "";
+            string functionRevisionProperty = "";
             string functionNames = "";
             string functionMenu = "";
-            string functionMenu2 = "";
+            string groupMenuStart = "";
             string functionRef = "";
             string functionNode = "";
             string allMenus = "";
             string functionRevision = "";
             int menuCounter = 0;
             bool done = false;
-            bool currentPhase = false;
+            bool readerAdvanced = false;
             string multipleVersions = "";
             string[] delimFBName = { "|PSTFilterFBRevSeparatorCOM600|" };
             string[] functionInstances;
@@ -69,16 +69,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             try
             {
                 if (nso.Dso.HasProperty("FunctionID", "DRAVEVIOParameterDataPropertyTable"))
-                    functionPart = (string)nso.Dso.GetPropertyValue("FunctionID", "DRAVEVIOParameterDataPropertyTable");
+                    functionID = (string)nso.Dso.GetPropertyValue("FunctionID", "DRAVEVIOParameterDataPropertyTable");
                 if (nso.Dso.HasProperty("FunctionRevision", "DRAVEVIOParameterDataPropertyTable"))
-                    functionPart2 = (string)nso.Dso.GetPropertyValue("FunctionRevision", "DRAVEVIOParameterDataPropertyTable");
-                if (functionPart.Contains(delimFBName[0]))
+                    functionRevisionProperty = (string)nso.Dso.GetPropertyValue("FunctionRevision", "DRAVEVIOParameterDataPropertyTable");
+                if (functionID.Contains(delimFBName[0]))
                 {
-                    functionInstances = functionPart.Split(delimFBName, StringSplitOptions.RemoveEmptyEntries);
+                    functionInstances = functionID.Split(delimFBName, StringSplitOptions.RemoveEmptyEntries);
                 }
                 else
                 {
-                    functionInstances = new string[] { functionPart };
+                    functionInstances = new string[] { functionID };
                 }
 
 
@@ -168,7 +168,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             resourceFileDirectory = resx_versionpath;
 
-            if (string.IsNullOrEmpty(functionPart))
+            if (string.IsNullOrEmpty(functionID))
                 return null;
 
             if (File.Exists(path) && File.Exists(Path.Combine(resx_versionpath, "ad.resources")))
@@ -271,10 +271,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                             if (String.Compare(functionRef, functionName, StringComparison.InvariantCultureIgnoreCase) == 0
                                                 || String.Compare(objectName, functionName + '_' + functionRevisionList[functionIndex], StringComparison.InvariantCultureIgnoreCase) == 0)
                                             {
-                                                currentPhase = false;
+                                                readerAdvanced = false;
                                                 while (true)
                                                 {
-                                                    currentPhase = false;
+                                                    readerAdvanced = false;
                                                     if (temp.NodeType == XmlNodeType.EndElement && temp.LocalName.Equals("Object"))
                                                         break;
 
@@ -285,7 +285,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                                             if (temp.Prefix.Equals("commonSA") && temp.LocalName.Equals("Node") && temp.NodeType != XmlNodeType.EndElement)
                                                             {
                                                                 functionNode = temp.ReadOuterXml();
-                                                                currentPhase = true;
+                                                                readerAdvanced = true;
                                                                 nodeRead = true;
                                                                 done = true;
                                                             }
@@ -293,11 +293,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                                         if (temp.Prefix.Equals("commonSA") && temp.LocalName.Equals("Menu") && temp.NodeType != XmlNodeType.EndElement)
                                                         {
                                                             allMenus += temp.ReadOuterXml();
-                                                            currentPhase = true;
+                                                            readerAdvanced = true;
                                                             menuCounter++;
                                                         }
                                                     }
-                                                    if (!currentPhase)
+                                                    if (!readerAdvanced)
                                                     {
                                                         if (!temp.Read())
                                                             break;
@@ -336,7 +336,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                             {
                                                 if (temp.Prefix.Equals("commonSA") && temp.LocalName.Equals("Node") && temp.NodeType != XmlNodeType.EndElement)
                                                 {
-                                                    functionMenu2 = "<commonSA:Menu id=\"" + temp.GetAttribute("id") + "\" name=\"" + temp.GetAttribute("name") + "\">";
+                                                    groupMenuStart = "<commonSA:Menu id=\"" + temp.GetAttribute("id") + "\" name=\"" + temp.GetAttribute("name") + "\">";
                                                     break;
                                                 }
                                             } while (temp.Read());
@@ -369,7 +369,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         functionMenu = functionNames + "\n";
                         functionMenu += functionNode + "\n";
                         if (menuCounter > 1)
-                            functionMenu += functionMenu2 + "\n";
+                            functionMenu += groupMenuStart + "\n";
                         functionMenu += allMenus;
                         if (menuCounter > 1)
                             functionMenu += "</commonSA:Menu>";
@@ -428,7 +428,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 pMenu = myBuilder.GetMenu(tempDoc, pstResourceManager);
                 long diff = DateTime.Now.Ticks;
                 diff -= before.Ticks;
-                menubuilder += diff;
+                menuBuilding += diff;
                 PST.ParameterMenu parameterMenu = (PST.ParameterMenu)pMenu;
                 if (parameterMenu.Caption != null && parameterMenu.Caption == "")
                     parameterMenu.Caption = nso.Caption;

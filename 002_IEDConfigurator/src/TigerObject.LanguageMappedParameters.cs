@@ -89,11 +89,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     {
                         if (appdata_version == "")
                         {
-                            ConPackUtilities.AppDesignSelection ob = new ConPackUtilities.AppDesignSelection(nso);
-                            ob.ShowDialog();
-                            appdata_version = ob.GetSelectedApplicationDesign();
-                            ob.Dispose();
-                            ob = null;
+                            ConPackUtilities.AppDesignSelection designSelection = new ConPackUtilities.AppDesignSelection(nso);
+                            designSelection.ShowDialog();
+                            appdata_version = designSelection.GetSelectedApplicationDesign();
+                            designSelection.Dispose();
+                            designSelection = null;
                             System.Windows.Forms.Application.DoEvents();
                         }
                         defaultingRequired = true;

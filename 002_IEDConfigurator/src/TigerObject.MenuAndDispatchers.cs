@@ -128,9 +128,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             string adPath = ConPackUtilities.GetADFilePath(nso);
             string resourceFileDir = "";
-            OrderCodeVersionInfo o = ConPackUtilities.GetOrderCodeVersionInfo(nso);
-            if (o != null)
-                resourceFileDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(GetDescriptionFileDirectory(nso), o.ConPack_Version), "Language Support"), ConPackUtilities.GetLanguage(nso));
+            OrderCodeVersionInfo orderCodeVersionInfo = ConPackUtilities.GetOrderCodeVersionInfo(nso);
+            if (orderCodeVersionInfo != null)
+                resourceFileDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(GetDescriptionFileDirectory(nso), orderCodeVersionInfo.ConPack_Version), "Language Support"), ConPackUtilities.GetLanguage(nso));
 
             if (!Directory.Exists(resourceFileDir))
             {
@@ -138,8 +138,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 string not_supported = resourceManager.GetString("languageNotSupported");
                 string notSupportedMessage = (not_supported + ": " + ConPackUtilities.GetLanguage(nso) + ". " + defaulting);
                 new PCMToolMessage(notSupportedMessage, LogCat.Information, "", nso.Caption);
-                if (o != null)
-                    resourceFileDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(GetDescriptionFileDirectory(nso), o.ConPack_Version), "Language Support"), "EN");
+                if (orderCodeVersionInfo != null)
+                    resourceFileDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(GetDescriptionFileDirectory(nso), orderCodeVersionInfo.ConPack_Version), "Language Support"), "EN");
             }
 
             resourceFileDir = System.IO.Path.Combine(resourceFileDir, ConPackUtilities.GetStandard(nso));
@@ -442,7 +442,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
             long elapseMenuBuilder = DateTime.Now.Ticks;
             elapseMenuBuilder -= startMenuBuilderTime.Ticks;
-            menubuilder += elapseMenuBuilder;
+            menuBuilding += elapseMenuBuilder;
 
             if (((PST.ParameterMenu)tmpMenu).Caption != null && ((PST.ParameterMenu)tmpMenu).Caption == "")
                 ((PST.ParameterMenu)tmpMenu).Caption = nso.Caption;
@@ -450,20 +450,20 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             tmpResMan = null;
             outMenu = null;
             // get settingGroup parameters in an extra loop.
-            bool AlreadyCameHere = true;
-            IParameterMenu SgertMenu = null;
+            bool settingGroupsAdded = true;
+            IParameterMenu settingGroupMenu = null;
             try
             {
                 if (String.IsNullOrEmpty(recievedFunctionName))
-                    SgertMenu = AddSettingGroupParameterMenus(tmpMenu, nso, funcName, revision, GetParentIEDNso(nso).GuidValue);
+                    settingGroupMenu = AddSettingGroupParameterMenus(tmpMenu, nso, funcName, revision, GetParentIEDNso(nso).GuidValue);
                 else
-                    SgertMenu = AddSettingGroupParameterMenus(tmpMenu, nso, funcName + "+" + recievedFunctionName, revision, GetParentIEDNso(nso).GuidValue);
+                    settingGroupMenu = AddSettingGroupParameterMenus(tmpMenu, nso, funcName + "+" + recievedFunctionName, revision, GetParentIEDNso(nso).GuidValue);
             }
             catch
             {
-                AlreadyCameHere = false;
+                settingGroupsAdded = false;
             }
-            if (AlreadyCameHere) return SgertMenu;
+            if (settingGroupsAdded) return settingGroupMenu;
             else return tmpMenu;
         }
         #endregion
@@ -485,8 +485,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 communicationPorts.Add(iec61850ComPortFront);
                 communicationPorts.Add(iec61850ComPortRear);
                 PCMProtocolDefinition_v2 iec61850 = new PCMProtocolDefinition_v2("IEC61850", 100, "V203", FileTransferType.CPF, ParameterAccessType.BROWSING, communicationPorts.ToArray(), true, 0);
-                PCMProtocolDefinition_v2[] supportedProtocols = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMProtocolDefinition_v2[] { iec61850 };
-                return supportedProtocols;
+                return new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMProtocolDefinition_v2[] { iec61850 };
             }
         }
 
@@ -644,13 +643,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             Version ver = kernel.PCMFrameVersion;
             if (ver != null && (ver.Major != 2 || ver.Minor != 0))
             {
-                return GetV2DRDispathcer();
+                return GetV2DRDispatcher();
             }
 
             return new DRCommDispatcherTiger.DRCommDispatcherTiger();
         }
 
-        private IPCMDRDispatcher GetV2DRDispathcer()
+        private IPCMDRDispatcher GetV2DRDispatcher()
         {
             return new DRCommDispatcherTiger.DRCommDispatcherTiger_2();
         }

@@ -64,7 +64,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         PCMInterfaces.Tools.SMTInterfaces.SMTCapability.IPCMSMTCapabilityBroker
     {
         // Data structure object type of an IED node.
-        private const DataStructureObjectType TigerIedObjectType = (DataStructureObjectType)410;
+        private const DataStructureObjectType TigerIedObjectType = DataStructureObjectType.IED;
 
         #region IPCMMenuForCommunicationBroker Members  
 
@@ -252,7 +252,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         startAdd = false;
                         string instanceName = "";
                         XmlTextReader functionInstanceReader = null;
-                        DateTime ts = DateTime.Now;
+                        DateTime readStart = DateTime.Now;
 
                         //for filter only will have a list of functionid i.e Filter11_1 and Filter11_2 but for others we would just have one
                         int currentListIndex = -1;
@@ -461,7 +461,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         try
                         {
                             long readingTicks = DateTime.Now.Ticks;
-                            readingTicks -= ts.Ticks;
+                            readingTicks -= readStart.Ticks;
                             menuTypeDataReading = menuTypeDataReading + readingTicks;
 
                             //so, now combine the menus and the childmenu available in the function within a Node tag and draw appropriate structure and from that onwards load the menu into the parameter menu.
@@ -515,11 +515,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                     //build the menu dynamically
                     PST.MenuBuilder menuBuilder = new PST.MenuBuilder();
-                    DateTime tm = DateTime.Now;
+                    DateTime buildStart = DateTime.Now;
                     menu = menuBuilder.GetMenu(adXmlDoc, null);
-                    long tick = DateTime.Now.Ticks;
-                    tick -= tm.Ticks;
-                    menubuilder = menubuilder + tick;
+                    long buildTicks = DateTime.Now.Ticks;
+                    buildTicks -= buildStart.Ticks;
+                    menuBuilding = menuBuilding + buildTicks;
 
                     //if caption is not available then add the caption here
                     if (((PST.ParameterMenu)menu).Caption != null && ((PST.ParameterMenu)menu).Caption == "")
@@ -551,10 +551,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             List<PCMInterfaces.PCMCultureInfo> retValue = new List<PCMInterfaces.PCMCultureInfo>();
 
             // Read according to the latest ConPack version when this object type was written
-            string retString = Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(), APPLICATION_DESIGNS_PATH), "3.0"), "Language Support");
+            string languageSupportPath = Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(), APPLICATION_DESIGNS_PATH), "3.0"), "Language Support");
 
                 //eg. Application Designs\2.0.4 SP2\Language Support\... can be en-us, de-de, bg-bg etc
-                string[] dirs = Directory.GetDirectories(retString, "*", SearchOption.TopDirectoryOnly);
+                string[] dirs = Directory.GetDirectories(languageSupportPath, "*", SearchOption.TopDirectoryOnly);
 
                 //eg. Application Designs\2.0.4 SP2\Language Support\en-US\...
                 string[] names;
@@ -747,10 +747,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 // Keep the version read from the IED
             }
 
-            string retString = Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(), APPLICATION_DESIGNS_PATH), conPackVersion), "Language Support");
+            string languageSupportPath = Path.Combine(Path.Combine(Path.Combine(GetConPackRootDirectory(), APPLICATION_DESIGNS_PATH), conPackVersion), "Language Support");
 
             //eg. Application Designs\2.0.4 SP2\Language Support\... can be en-us, de-de, bg-bg etc
-            string[] dirs = Directory.GetDirectories(retString, "*", SearchOption.TopDirectoryOnly);
+            string[] dirs = Directory.GetDirectories(languageSupportPath, "*", SearchOption.TopDirectoryOnly);
 
             //eg. Application Designs\2.0.4 SP2\Language Support\en-US\...
             string[] names;

@@ -73,7 +73,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string catString = "";
             Guid iedguid;
             string langCat = "";
-            int length = 0;
+            int numericSuffix = 0;
             bool isFCD507 = false;
             bool isFCD507A = false;
 
@@ -119,9 +119,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             }
 
 
-                            long t4 = DateTime.Now.Ticks;
-                            t4 -= dtFile.Ticks;
-                            fileReadTime += t4;
+                            long fileElapsedTicks = DateTime.Now.Ticks;
+                            fileElapsedTicks -= dtFile.Ticks;
+                            fileReadTime += fileElapsedTicks;
                         }
                         catch (Exception ex)
                         {
@@ -215,9 +215,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         newCAption = tr.Value;
                     }
                     langCat = string.Empty;
-                    length = 0;
+                    numericSuffix = 0;
                     catString = newCAption.Substring(newCAption.LastIndexOf("_") + 1);
-                    if (int.TryParse(catString, out length) == true)
+                    if (int.TryParse(catString, out numericSuffix) == true)
                     {
                         try
                         {
@@ -295,8 +295,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                         // Set initial multi group count to 5. This count will increase to 7 if the order code version is D or later
                                         try
                                         {
-                                            string letterD = ((string)iednso.Dso.GetPropertyValue("OrderCode")).Substring(17, 1);
-                                            if (!(letterD.CompareTo("D") < 0)) multiLimit = 7;
+                                            string versionLetter = ((string)iednso.Dso.GetPropertyValue("OrderCode")).Substring(17, 1);
+                                            if (!(versionLetter.CompareTo("D") < 0)) multiLimit = 7;
                                         }
                                         catch { }
                                         for (int i = 1; i < multiLimit; i++)
@@ -306,9 +306,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                             multiText = multiText.Insert(multiText.IndexOf("dataCategory="), "groupNumber=\"" + i.ToString() + "\" ");
                                             DateTime dt = DateTime.Now;
                                             multiData = new PST.ParameterData(cases, multiText, rm, nso);
-                                            long t3 = DateTime.Now.Ticks;
-                                            t3 -= dt.Ticks;
-                                            parameterReaderReading += t3;
+                                            long readerElapsedTicks = DateTime.Now.Ticks;
+                                            readerElapsedTicks -= dt.Ticks;
+                                            parameterReaderReading += readerElapsedTicks;
                                             multiData.IEC61850Name = multiData.NativeName;
                                             tpda.Add(multiData);
                                         }
@@ -381,9 +381,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 rm = null;
 
                 tr.Close();
-                long t1 = DateTime.Now.Ticks;
-                t1 -= dtParam.Ticks;
-                parameterTypeDataReading += t1;
+                long paramElapsedTicks = DateTime.Now.Ticks;
+                paramElapsedTicks -= dtParam.Ticks;
+                parameterTypeDataReading += paramElapsedTicks;
                 if (collectedParameters.ContainsKey(iedguid) && collectedParameters[iedguid].ContainsKey(functionid)) return collectedParameters[iedguid][functionid].ToArray();
             }
             else
@@ -440,14 +440,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             if (functionid.Contains("-"))
                             {
                                 Guid funGuid = new Guid(functionid);
-                                string langCat = COP.ConPackUtilities.GetTypeNameWithGuid(funGuid, GetParentIEDNso(nso), true, functionRevision);
-                                functionid = langCat;
+                                functionid = COP.ConPackUtilities.GetTypeNameWithGuid(funGuid, GetParentIEDNso(nso), true, functionRevision);
                             }
 
 
-                            long t4 = DateTime.Now.Ticks;
-                            t4 -= dtFile.Ticks;
-                            fileReadTime += t4;
+                            long fileElapsedTicks = DateTime.Now.Ticks;
+                            fileElapsedTicks -= dtFile.Ticks;
+                            fileReadTime += fileElapsedTicks;
                         }
                         catch (Exception ex)
                         {
@@ -594,9 +593,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                                     multiText = multiText.Insert(multiText.IndexOf("dataCategory="), "groupNumber=\"" + i.ToString() + "\" ");
                                                     DateTime dt = DateTime.Now;
                                                     multiData = new PST.ParameterData(cases, multiText, rm, nso);
-                                                    long t3 = DateTime.Now.Ticks;
-                                                    t3 -= dt.Ticks;
-                                                    parameterReaderReading += t3;
+                                                    long readerElapsedTicks = DateTime.Now.Ticks;
+                                                    readerElapsedTicks -= dt.Ticks;
+                                                    parameterReaderReading += readerElapsedTicks;
                                                     multiData.IEC61850Name = multiData.NativeName;
                                                     tpda.Add(multiData);
                                                 }
@@ -620,9 +619,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                 rm = null;
 
                 tr.Close();
-                long t1 = DateTime.Now.Ticks;
-                t1 -= dtParam.Ticks;
-                parameterTypeDataReading += t1;
+                long paramElapsedTicks = DateTime.Now.Ticks;
+                paramElapsedTicks -= dtParam.Ticks;
+                parameterTypeDataReading += paramElapsedTicks;
                 return (PT.IParameterTypeData[])tpda.ToArray(typeof(PT.IParameterTypeData));
             }
             else

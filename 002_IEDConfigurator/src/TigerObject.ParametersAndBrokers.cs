@@ -99,7 +99,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                     /* First try to evaluate the version number. */
 
-                    bool activeWizNso_is_null = false;
+                    bool useSelectedAppDesign = false;
                     if( ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo( nso) == null )
                     {
                         if( this.appdata_version == "" )
@@ -110,7 +110,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             appLibSelection = null;
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        activeWizNso_is_null = true;
+                        useSelectedAppDesign = true;
                     }
 
                     try
@@ -119,7 +119,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     }
                     catch
                     {
-                        activeWizNso_is_null = true;
+                        useSelectedAppDesign = true;
                         tempSourceFile = Path.Combine(
                             Path.Combine( GetDescriptionFileDirectory(nso), appdata_version ),
                             "pc00_complete.xml" );
@@ -128,7 +128,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     ConPackUtilities.OrderCodeVersionInfo active_OrderCodeVersionInfo = null;
                     
                     /* Set languageResourcesDirectory. */
-                    if( activeWizNso_is_null == false )
+                    if( useSelectedAppDesign == false )
                     {
                         active_OrderCodeVersionInfo = ConPackUtilities.ConPackUtilities.GetOrderCodeVersionInfo( nso );
                         if( active_OrderCodeVersionInfo != null )
@@ -158,7 +158,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             + resourceManager.GetString("defaulting"), Category.ErrorNormalUser, "",
                             nso.Caption);
 
-                        if (activeWizNso_is_null == false)
+                        if (useSelectedAppDesign == false)
                         {
                             if( active_OrderCodeVersionInfo != null )
                                 languageResourcesDirectory = Path.Combine(

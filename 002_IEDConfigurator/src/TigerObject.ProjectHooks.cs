@@ -171,22 +171,22 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string fixedInstructionsDir = "Documents";                                       // relative path of the fixed generic documentation folder under the plug-in instance directory
             string arHelperPath = "";                                                       // path of the AR helper executable
             string labelGeneratorPath = "";                                                 // path of the label generator executable
-            string document_folder = "";                                                    // technical manual file handed to the AR helper
-            string manualsDoc_en_mode = "";                                                 // DNP3 point list file to use
+            string technicalManualPath = "";                                                // technical manual file handed to the AR helper
+            string dnpPointListPath = "";                                                   // DNP3 point list file to use
             string pointsLists = "";                                                        //Point list Modbus, 103
             string engineeringGuide = "";                                                   //Engineering Manual file to use 
-            string certs = "";                                                              //parameter list file to use  
+            string parameterListPath = "";                                                  //parameter list file to use  
 
             string arHelperVariablesString = "154";                                          // variables given to the AR Helper executable
             string toBeCharSplitted = "\\";
             char[] charSplitter = toBeCharSplitted.ToCharArray();
-            string[] reverse = null;
+            string[] currentDirParts = null;
 
             currentDir = System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location);
 
             currentDir = System.IO.Directory.GetParent(currentDir).Parent.FullName;
             
-            reverse = currentDir.Split(charSplitter);
+            currentDirParts = currentDir.Split(charSplitter);
             fixedInstructionsDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(currentDir, instructionsDir), "EN"), "IEC");
             
             instructionsDir = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(currentDir, instructionsDir),ConPackUtilities.GetLanguage(nso)),ConPackUtilities.GetStandard(nso));
@@ -277,21 +277,21 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                 if (System.IO.File.Exists(System.IO.Path.Combine(instructionsDir, "615 Series Technical Manual_E.pdf")))
                 {
-                    document_folder = System.IO.Path.Combine(instructionsDir, "615 Series Technical Manual_E.pdf");
-                    documents.Add(new PCMDocumentVerb(resourceManager.GetString("technicalManual"), document_folder));
+                    technicalManualPath = System.IO.Path.Combine(instructionsDir, "615 Series Technical Manual_E.pdf");
+                    documents.Add(new PCMDocumentVerb(resourceManager.GetString("technicalManual"), technicalManualPath));
                 }
                 else if (System.IO.File.Exists(System.IO.Path.Combine(fixedInstructionsDir, "615 Series Technical Manual_E.pdf")))
                 {
-                    document_folder = System.IO.Path.Combine(fixedInstructionsDir, "615 Series Technical Manual_E.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("technicalManual"), document_folder));
+                    technicalManualPath = System.IO.Path.Combine(fixedInstructionsDir, "615 Series Technical Manual_E.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("technicalManual"), technicalManualPath));
                 }
 
                 if (System.IO.File.Exists(System.IO.Path.Combine(instructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf")))
                 {
-                    manualsDoc_en_mode = System.IO.Path.Combine(instructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("dnpPointList"), manualsDoc_en_mode));
+                    dnpPointListPath = System.IO.Path.Combine(instructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("dnpPointList"), dnpPointListPath));
                 }
                 else if (System.IO.File.Exists(System.IO.Path.Combine(fixedInstructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf")))
                 {
-                    manualsDoc_en_mode = System.IO.Path.Combine(fixedInstructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("dnpPointList"), manualsDoc_en_mode));
+                    dnpPointListPath = System.IO.Path.Combine(fixedInstructionsDir, "REF615 3.0 IEC DNP3 Point List Manual_C.pdf"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("dnpPointList"), dnpPointListPath));
                 }
 
                 if (System.IO.File.Exists(System.IO.Path.Combine(instructionsDir, "REF615 3.0 IEC 60870-5-103 Point List Manual_C.pdf")))
@@ -334,11 +334,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                 if (System.IO.File.Exists(System.IO.Path.Combine(instructionsDir, "RE_615 Parameters_1MRS756606E.htm")))
                 {
-                    certs = System.IO.Path.Combine(instructionsDir, "RE_615 Parameters_1MRS756606E.htm"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("parameterList"), certs));
+                    parameterListPath = System.IO.Path.Combine(instructionsDir, "RE_615 Parameters_1MRS756606E.htm"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("parameterList"), parameterListPath));
                 }
                 else if (System.IO.File.Exists(System.IO.Path.Combine(fixedInstructionsDir, "RE_615 Parameters_1MRS756606E.htm")))
                 {
-                    certs = System.IO.Path.Combine(fixedInstructionsDir, "RE_615 Parameters_1MRS756606E.htm"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("parameterList"), certs));
+                    parameterListPath = System.IO.Path.Combine(fixedInstructionsDir, "RE_615 Parameters_1MRS756606E.htm"); documents.Add(new PCMDocumentVerb(resourceManager.GetString("parameterList"), parameterListPath));
                 }
             }
             catch { }
@@ -347,8 +347,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             {
                 PCMDocumentVerb doc = new PCMDocumentVerb(resourceManager.GetString("arHelper"), arHelperPath);
 
-                if (!string.IsNullOrEmpty(document_folder))
-                    doc = new PCMDocumentVerb(resourceManager.GetString("arHelper"), arHelperPath + "?\"" + document_folder + "\" " + arHelperVariablesString);
+                if (!string.IsNullOrEmpty(technicalManualPath))
+                    doc = new PCMDocumentVerb(resourceManager.GetString("arHelper"), arHelperPath + "?\"" + technicalManualPath + "\" " + arHelperVariablesString);
 
                 documents.Add(doc);
             }
@@ -386,8 +386,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     parameters += "default";
                     parameters += "\"";
                 }
-                PCMDocumentVerb loadVerb = new PCMDocumentVerb(resourceManager.GetString("labelPrinting"), labelGeneratorPath + parameters);
-                documents.Add(loadVerb);
+                documents.Add(new PCMDocumentVerb(resourceManager.GetString("labelPrinting"), labelGeneratorPath + parameters));
             }
 
             return documents;

@@ -406,46 +406,46 @@ PCMI.Tools.SMTInterfaces.SMTCapability.IPCMSMTCapabilityBroker
                 PCMI.IPCMNavigatorStructure cdsstct = e.Nso.Kernel.Navigator.GetStructure(PCM.Data.EnumTypes.DataStructureType.PlantStructure);
 
 				PCMI.IPCMNavigatorStructureObject pcmnod = p71strct.GetRoot();
-				PCMI.IPCMNavigatorStructureObject node1 = null;
-				PCMI.IPCMNavigatorStructureObject node2 = null;
-				PCMI.IPCMNavigatorStructureObject node3 = null;
+				PCMI.IPCMNavigatorStructureObject computerNode = null;
+				PCMI.IPCMNavigatorStructureObject opcServerNode = null;
+				PCMI.IPCMNavigatorStructureObject subnetworkNode = null;
 
                 if (pcmnod.GetAllNodesOnObject() != null && pcmnod.GetAllNodesOnObject().Length > 0)
 				{
-					node1 = pcmnod.GetAllNodesOnObject()[0];
+					computerNode = pcmnod.GetAllNodesOnObject()[0];
 				}
 				else
 				{
-					node1 = p71strct.CreateObject(pcmnod, "PCM Computer Node");
+					computerNode = p71strct.CreateObject(pcmnod, "PCM Computer Node");
 				}
 
-				if (node1.GetAllNodesOnObject() != null && node1.GetAllNodesOnObject().Length > 0)
+				if (computerNode.GetAllNodesOnObject() != null && computerNode.GetAllNodesOnObject().Length > 0)
 				{
-                    node2 = node1.GetAllNodesOnObject()[0];
+                    opcServerNode = computerNode.GetAllNodesOnObject()[0];
 				}
 				else
 				{
-					node2 = p71strct.CreateObject(node1, "IEC61850 OPC Server");
+					opcServerNode = p71strct.CreateObject(computerNode, "IEC61850 OPC Server");
 				}
 
-				if (node2.GetAllNodesOnObject() != null && node2.GetAllNodesOnObject().Length > 0)
+				if (opcServerNode.GetAllNodesOnObject() != null && opcServerNode.GetAllNodesOnObject().Length > 0)
 				{
-					foreach (PCMI.IPCMNavigatorStructureObject t in node2.GetAllNodesOnObject())
+					foreach (PCMI.IPCMNavigatorStructureObject t in opcServerNode.GetAllNodesOnObject())
 					{
 						if (t.Dso.DataStructureObjectType == PCM.Data.EnumTypes.DataStructureObjectType.IEC61850Subnetwork)
 						{
-							node3 = t;
+							subnetworkNode = t;
 							break;
 						}
 					}
 				}
 
-                if (node3 == null)
+                if (subnetworkNode == null)
                 {
-                    node3 = p71strct.CreateObject(node2, "IEC61850 Subnetwork");
+                    subnetworkNode = p71strct.CreateObject(opcServerNode, "IEC61850 Subnetwork");
                 }
 
-				p71strct.InsertObject(e.Nso, node3);
+				p71strct.InsertObject(e.Nso, subnetworkNode);
 
 				e.Nso.Dso.SetPropertyValue("ProductTypeCode", "XXX");
 				e.Nso.Dso.SetPropertyValue("OrderCode", "XXXXXXXXXXXXXXXXXB");

@@ -122,7 +122,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         private long parameterTypeDataReading = 0;
         private long menuTypeDataReading = 0;
         private long parameterReaderReading = 0;
-        private long menubuilder = 0;
+        private long menuBuilding = 0;
         private long parameterLooperCount = 0;
         private long parameterInnerLooperCount = 0;
         private long menuLooperCount = 0;
