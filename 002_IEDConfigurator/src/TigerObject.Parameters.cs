@@ -69,7 +69,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string functionid = "";
             string functionRevision = "";
             string groupName = "";
-            string newCAption = "";
+            string objectName = "";
             string catString = "";
             Guid iedguid;
             string langCat = "";
@@ -212,17 +212,17 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     else if (tr.Prefix.Equals("commonSA") && tr.LocalName.Equals("Name") && tr.NodeType != XmlNodeType.EndElement)
                     {
                         tr.Read();
-                        newCAption = tr.Value;
+                        objectName = tr.Value;
                     }
                     langCat = string.Empty;
                     numericSuffix = 0;
-                    catString = newCAption.Substring(newCAption.LastIndexOf("_") + 1);
+                    catString = objectName.Substring(objectName.LastIndexOf("_") + 1);
                     if (int.TryParse(catString, out numericSuffix) == true)
                     {
                         try
                         {
-                            langCat = newCAption.Substring(0, newCAption.LastIndexOf("_"));
-                            catString = newCAption.Substring(langCat.LastIndexOf("_") + 1);
+                            langCat = objectName.Substring(0, objectName.LastIndexOf("_"));
+                            catString = objectName.Substring(langCat.LastIndexOf("_") + 1);
                         }
                         catch
                         {
@@ -354,7 +354,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                             if (string.Compare(catString, "Settings", StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
                                 string newCategory = "";
-                                newCategory = newCAption.Substring(0, newCAption.LastIndexOf("_")) + "+" + catString;
+                                newCategory = objectName.Substring(0, objectName.LastIndexOf("_")) + "+" + catString;
                                 if (collectedParameters.ContainsKey(iedguid) == false) collectedParameters.Add(iedguid, new Dictionary<string, List<PT.IParameterTypeData>>());
                                 if (collectedParameters[iedguid].ContainsKey(newCategory))
                                 {
@@ -423,7 +423,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
             string functionid = "";
             string functionRevision = "";
             string groupName = "";
-            string newCAption = "";
+            string objectName = "";
             string catString = "";
 
             if ((int)nso.PCMObjectType.Type == (int)PCMI.PCMObjectType.DNP3Function || (int)nso.PCMObjectType.Type == (int)PCMI.PCMObjectType.ModbusFunction)
@@ -521,9 +521,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     else if ((tr.Prefix.Equals("commonSA") && tr.LocalName.Equals("Name") && tr.NodeType != XmlNodeType.EndElement))
                     {
                         tr.Read();
-                        newCAption = tr.Value;
+                        objectName = tr.Value;
                     }
-                    if (newCAption.EndsWith(catString))
+                    if (objectName.EndsWith(catString))
                     {
 
                         if ((tr.Prefix.Equals("commonSA") && tr.LocalName.Equals("Node") && tr.NodeType != XmlNodeType.EndElement))
@@ -550,7 +550,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                                 groupName = groupName.Replace("/", "");
                             }
 
-                            if (string.Compare(groupName, functionid, StringComparison.InvariantCultureIgnoreCase) == 0 || string.Compare(newCAption, functionid + "_" + catString, StringComparison.InvariantCultureIgnoreCase) == 0)
+                            if (string.Compare(groupName, functionid, StringComparison.InvariantCultureIgnoreCase) == 0 || string.Compare(objectName, functionid + "_" + catString, StringComparison.InvariantCultureIgnoreCase) == 0)
                             {
                                 // Read the parameters of this category and add them to the list.
                                 bool advancenode = false;
